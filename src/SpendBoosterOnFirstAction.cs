@@ -1,0 +1,15 @@
+/*
+ * Declares a MonoBehaviour whose Start and Update methods are empty.
+ */
+using UnityEngine;
+
+public class SpendBoosterOnFirstAction : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
