@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace QuameVio.BubbleShooter
+{
+    /// <summary>
+    /// A hex grid of columns by rows whose top-left cell sits at the board's position; each
+    /// row is rowHeight below the one before, and odd rows are shifted half a cell right.
+    /// A layout text gives one line per row and one character per cell: '.' or a space is an
+    /// empty cell, any other character is a bubble that the given factory makes.
+    /// </summary>
+    public class Board : MonoBehaviour, IBoard
+    {
+        public int columns;
+        public int rows;
+        public float cellWidth = 1f;
+        public float rowHeight = 0.866f;
+
+        private readonly Dictionary<VectorHex, List<IBubble>> m_cells = new Dictionary<VectorHex, List<IBubble>>();
+
+        public void LoadLayout(string path, Func<char, VectorHex, IBubble> createBubble)
+        {
+            var lines = new List<string>(File.ReadAllLines(path));
+            while (lines.Count > 0 && lines[lines.Count - 1].Trim().Length == 0)
+                lines.RemoveAt(lines.Count - 1);
+            m_cells.Clear();
+            rows = lines.Count;
+            columns = 0;
+            foreach (var line in lines)
+                columns = Math.Max(columns, line.TrimEnd().Length);
+            for (int row = 0; row < rows; row++)
+                for (int col = 0; col < lines[row].Length; col++)
+                {
+                    char c = lines[row][col];
+                    if (c == '.' || char.IsWhiteSpace(c))
+                        continue;
+                    var position = VectorHex.FromColumnRowCoordinates(col, row);
+                    SetCell(position, createBubble(c, position));
+                }
+        }
+
+        public void SetCell(VectorHex position, IBubble bubble, int layer = 0)
+        {
+            List<IBubble> layers;
+            if (!m_cells.TryGetValue(position, out layers))
+                m_cells[position] = layers = new List<IBubble>();
+            while (layers.Count <= layer)
+                layers.Add(null);
+            layers[layer] = bubble;
+            if (bubble != null)
+                bubble.gameObject.transform.position = GetWorldPosition(position);
+        }
+
+        public Vector3 GetWorldPosition(VectorHex position)
+        {
+            float x = position.col * cellWidth + ((position.row & 1) == 1 ? cellWidth / 2f : 0f);
+            return transform.position + new Vector3(x, -position.row * rowHeight, 0f);
+        }
+
+        public bool IsValidGridPosition(VectorHex position)
+        {
+            return position.row >= 0 && position.row < rows && position.col >= 0 && position.col < columns;
+        }
+
+        public int GetCellsNonAlloc(ref IBubble[] cells, VectorHex position)
+        {
+            int count = 0;
+            List<IBubble> layers;
+            if (m_cells.TryGetValue(position, out layers))
+                foreach (var bubble in layers)
+                {
+                    if (bubble == null)
+                        continue;
+                    if (cells == null || count >= cells.Length)
+                        Array.Resize(ref cells, count + 1);
+                    cells[count++] = bubble;
+                }
+            return count;
+        }
+
+        public IBubble GetCell(VectorHex position, int layer = 0)
+        {
+            List<IBubble> layers;
+            return m_cells.TryGetValue(position, out layers) && layer < layers.Count ? layers[layer] : null;
+        }
+    }
+}

@@ -1,0 +1,134 @@
+using System.Linq;
+using System.Reflection;
+using QuameVio.BubbleShooter;
+using UnityEngine;
+using Xunit;
+
+public class AimTests
+{
+    public AimTests()
+    {
+        EngineLoop.Reset();
+    }
+
+    private class TestBubble : MonoBehaviour, IBubble
+    {
+        public VectorHex Position { get; set; }
+    }
+
+    private static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    private static BubbleArtPoolable Art(string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        return go.AddComponent<BubbleArtPoolable>();
+    }
+
+    /// <summary>A board of the given rows (one character a cell, '.' empty), a launcher on it and
+    /// the preview with its three marker prefabs.</summary>
+    private static (T preview, BubbleLauncher launcher) Setup<T>(params string[] rows) where T : BaseImpactAimline
+    {
+        var board = new GameObject("Board").AddComponent<Board>();
+        var path = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllLines(path, rows);
+        board.LoadLayout(path, (c, position) =>
+        {
+            var bubble = new GameObject("bubble " + c).AddComponent<TestBubble>();
+            bubble.Position = position;
+            return bubble;
+        });
+        var launcher = new GameObject("Launcher").AddComponent<BubbleLauncher>();
+        launcher.board = board;
+        var preview = new GameObject("Preview").AddComponent<T>();
+        foreach (var field in new[] { "m_impactEmptyArtwork", "m_impactFilledArtwork", "m_landingOnBoardArtwork" })
+            if (typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic) != null)
+                SetField(preview, field, Art(field.Substring(2)));
+        return (preview, launcher);
+    }
+
+    private static string[] Markers(BaseImpactAimline preview)
+    {
+        return preview.GetComponentsInChildren<BubbleArtPoolable>().Select(a => a.name).ToArray();
+    }
+
+    private static void Draw(BaseImpactAimline preview, BubbleLauncher launcher, int col, int row)
+    {
+        var cell = VectorHex.FromColumnRowCoordinates(col, row);
+        preview.DrawImpactAimline(launcher, new[] { Vector2.zero, Vector2.up }, launcher.board.GetWorldPosition(cell), cell);
+    }
+
+    [Fact]
+    public void AimDotsFollowThePathTintedByBubbleColour()
+    {
+        new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+        var circlePrefab = new GameObject("circle");
+        circlePrefab.AddComponent<AimLineCircle>().spriteRenderer = circlePrefab.AddComponent<SpriteRenderer>();
+        var normal = new GameObject("line").AddComponent<NormalAimLine>();
+        normal.circlePrefab = circlePrefab;
+        normal.circleMaterial = new Material("dot");
+        var aimLine = normal.gameObject.AddComponent<AimLine>();
+        aimLine.normalAimLine = normal;
+        SetField(aimLine, "m_colorPairsArray", new[] { new ColorUnityColorPair { m_colorMask = BubbleColorMask.blue, m_unityColor = Color.blue } });
+        aimLine.SetColorMask(BubbleColorMask.blue);
+        aimLine.SetWorldSpacePoints(new[] { Vector2.zero, new Vector2(0f, 2f) });
+        EngineLoop.Step(0.1f);
+        var dots = Object.FindObjectsOfType<AimLineCircle>().Where(d => d != circlePrefab.GetComponent<AimLineCircle>()).ToArray();
+        Assert.Equal(5, dots.Length);
+        Assert.Equal(Color.blue, dots[0].spriteRenderer.material.color);
+        Assert.Equal(0.3f, dots[0].transform.position.y, 3);
+    }
+
+    [Fact]
+    public void BounceArrowBobsUpAndBack()
+    {
+        var arrow = new GameObject("arrow");
+        arrow.AddComponent<BounceArrow>();
+        EngineLoop.Run(6, 0.1f);
+        Assert.Equal(0.6f, arrow.transform.localPosition.y, 3);
+        EngineLoop.Run(5, 0.1f);
+        Assert.Equal(0f, arrow.transform.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void SingleBubbleMarksLandingCellAndMarkersDoNotPileUp()
+    {
+        var (preview, launcher) = Setup<SingleBubbleImpactAimline>("...", "...");
+        Draw(preview, launcher, 1, 1);
+        Draw(preview, launcher, 1, 1);
+        var markers = preview.GetComponentsInChildren<BubbleArtPoolable>();
+        Assert.Single(markers);
+        Assert.Equal(launcher.board.GetWorldPosition(VectorHex.FromColumnRowCoordinates(1, 1)), markers[0].transform.position);
+        preview.ClearImpactAimline(launcher);
+        Assert.Empty(Markers(preview));
+    }
+
+    [Fact]
+    public void VerticalZapMarksTheColumnAboveAndFewerAtTheEdge()
+    {
+        var rows = Enumerable.Repeat("......", 13).ToArray();
+        rows[11] = "..r...";
+        var (preview, launcher) = Setup<VerticalZapImpactAimline>(rows);
+        Draw(preview, launcher, 3, 12);
+        var markers = Markers(preview);
+        Assert.Equal(15, markers.Length);
+        Assert.Single(markers, "impactFilledArtwork(Clone)");
+        Draw(preview, launcher, 0, 12);
+        Assert.Equal(10, Markers(preview).Length);
+    }
+
+    [Fact]
+    public void HorizontalZapWalksToTheEdgeOrTwentyCells()
+    {
+        var (preview, launcher) = Setup<HorizontalZapImpactAimline>("b....");
+        Draw(preview, launcher, 2, 0);
+        Assert.Equal(5, Markers(preview).Length);
+        Assert.Single(Markers(preview), "impactFilledArtwork(Clone)");
+        var (wide, wideLauncher) = Setup<HorizontalZapImpactAimline>(new string('.', 30));
+        Draw(wide, wideLauncher, 0, 0);
+        Assert.Equal(21, Markers(wide).Length);
+    }
+}
