@@ -65,5 +65,6 @@ public static partial class Program
                 Console.WriteLine(key + " = " + QuameVio.Frameworks.Localization.Localization.GetText(key));
         });
         RegisterAreaJobs();
+        RegisterConsentJobs();
     }
 }
