@@ -66,5 +66,6 @@ public static partial class Program
         });
         RegisterAreaJobs();
         RegisterConsentJobs();
+        RegisterLevelJobs();
     }
 }

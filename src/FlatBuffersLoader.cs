@@ -13,7 +13,7 @@
  */
 using System;
 using System.Collections.Generic;
-using FlatBuffers;
+using Google.FlatBuffers;
 using UnityEngine;
 
 public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader

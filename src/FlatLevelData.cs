@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FlatBuffers;
+using Google.FlatBuffers;
 using FnpConfig;
 using FnpLogging;
 using QuameVio.BubbleShooter;

@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine: the app's facts. The host sets them; here they default to a
+// folder under the working directory.
+namespace UnityEngine
+{
+    public static class Application
+    {
+        /// <summary>Folder where the app keeps its own files between runs.</summary>
+        public static string persistentDataPath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "PersistentData");
+    }
+}
