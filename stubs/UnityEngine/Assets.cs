@@ -11,12 +11,11 @@ namespace UnityEngine
         public float length;
     }
 
-    /// <summary>A file imported as an asset: its raw bytes, and the same read as UTF-8 text.</summary>
+    /// <summary>A file imported as an asset: its raw bytes.</summary>
     public class TextAsset : Object
     {
         public TextAsset(byte[] bytes) { this.bytes = bytes; }
         public byte[] bytes { get; private set; }
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
     }
 
     public class Canvas : Behaviour
