@@ -67,5 +67,6 @@ public static partial class Program
         RegisterAreaJobs();
         RegisterConsentJobs();
         RegisterLevelJobs();
+        RegisterBubbleJobs();
     }
 }

@@ -11,11 +11,6 @@ public class AimTests
         EngineLoop.Reset();
     }
 
-    private class TestBubble : MonoBehaviour, IBubble
-    {
-        public VectorHex Position { get; set; }
-    }
-
     private static void SetField(object target, string name, object value)
     {
         target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
@@ -35,12 +30,7 @@ public class AimTests
         var board = new GameObject("Board").AddComponent<Board>();
         var path = System.IO.Path.GetTempFileName();
         System.IO.File.WriteAllLines(path, rows);
-        board.LoadLayout(path, (c, position) =>
-        {
-            var bubble = new GameObject("bubble " + c).AddComponent<TestBubble>();
-            bubble.Position = position;
-            return bubble;
-        });
+        board.LoadLayout(path, (c, position) => new GameObject("bubble " + c).AddComponent<ColoredBubble>());
         var launcher = new GameObject("Launcher").AddComponent<BubbleLauncher>();
         launcher.board = board;
         var preview = new GameObject("Preview").AddComponent<T>();

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the player loop. The host (the example program or a test) calls
 // Step to run one frame: Start, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines and
-// pending Destroy calls, in the engine's order. Awake/OnEnable/OnDisable/OnDestroy follow activation.
+// pending Destroy calls, in the engine's order; 2D bodies move before Start and Update. Awake/OnEnable/OnDisable/OnDestroy follow activation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -67,6 +67,8 @@ namespace UnityEngine
         public static void Step(float deltaTime = 1f / 60f)
         {
             Time.Advance(deltaTime);
+            foreach (var body in s_objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_components.OfType<Rigidbody2D>()).ToList())
+                body.Simulate(deltaTime);
             var behaviours = ActiveBehaviours();
             foreach (var b in behaviours)
                 if (!b.m_started && b.isActiveAndEnabled && b.m_awoken)

@@ -10,6 +10,8 @@ namespace QuameVio.BubbleShooter
     /// row is rowHeight below the one before, and odd rows are shifted half a cell right.
     /// A layout text gives one line per row and one character per cell: '.' or a space is an
     /// empty cell, any other character is a bubble that the given factory makes.
+    /// Placing a bubble parents it under the board and raises BubbleAddedEvent; a bubble that
+    /// it replaces leaves the board and raises BubbleRemovedEvent.
     /// </summary>
     public class Board : MonoBehaviour, IBoard
     {
@@ -19,6 +21,27 @@ namespace QuameVio.BubbleShooter
         public float rowHeight = 0.866f;
 
         private readonly Dictionary<VectorHex, List<IBubble>> m_cells = new Dictionary<VectorHex, List<IBubble>>();
+
+        public event Action<IBubble> BubbleAddedEvent;
+        public event Action<IBubble> BubbleRemovedEvent;
+
+        public Transform bubbleContainer
+        {
+            get { return transform; }
+        }
+
+        public BubbleColorMask levelBubbleColors
+        {
+            get
+            {
+                var colors = BubbleColorMask.colorless;
+                foreach (var layers in m_cells.Values)
+                    foreach (var bubble in layers)
+                        if (bubble is BaseBubble)
+                            colors |= ((BaseBubble)bubble).bubbleColorMask;
+                return colors;
+            }
+        }
 
         public void LoadLayout(string path, Func<char, VectorHex, IBubble> createBubble)
         {
@@ -48,9 +71,26 @@ namespace QuameVio.BubbleShooter
                 m_cells[position] = layers = new List<IBubble>();
             while (layers.Count <= layer)
                 layers.Add(null);
+            var replaced = layers[layer];
             layers[layer] = bubble;
-            if (bubble != null)
-                bubble.gameObject.transform.position = GetWorldPosition(position);
+            if (replaced != null && replaced != bubble)
+            {
+                if (replaced is BaseBubble)
+                    ((BaseBubble)replaced).isOnBoard = false;
+                BubbleRemovedEvent.Dispatch(replaced);
+            }
+            if (bubble == null || replaced == bubble)
+                return;
+            bubble.gameObject.transform.SetParent(bubbleContainer);
+            bubble.gameObject.transform.position = GetWorldPosition(position);
+            var baseBubble = bubble as BaseBubble;
+            if (baseBubble != null)
+            {
+                baseBubble.board = this;
+                baseBubble.Position = position;
+                baseBubble.isOnBoard = true;
+            }
+            BubbleAddedEvent.Dispatch(bubble);
         }
 
         public Vector3 GetWorldPosition(VectorHex position)

@@ -7,6 +7,12 @@ namespace QuameVio.BubbleShooter
     /// </summary>
     public interface IBoard
     {
+        /// <summary>The transform that the board's bubbles and their lingering effects sit under.</summary>
+        Transform bubbleContainer { get; }
+
+        /// <summary>The colours of the bubbles on the board, as one mask.</summary>
+        BubbleColorMask levelBubbleColors { get; }
+
         Vector3 GetWorldPosition(VectorHex position);
 
         bool IsValidGridPosition(VectorHex position);
