@@ -1,8 +1,10 @@
 // Aim jobs: builds the aim line and the bouncing arrow as a scene would hold them.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using QuameVio.BubbleShooter;
+using QuameVio.Smurfs;
 using UnityEngine;
 
 public static partial class Program
@@ -11,6 +13,69 @@ public static partial class Program
     {
         Add("aimline", "<x,y> <x,y> [<x,y>...] <colour: " + string.Join("|", BubbleColorMaskExtensions.GetValues()) + ">", RunAimLine);
         Add("bounce", "[frames]", RunBounce);
+        Add("preview", "<" + string.Join("|", PreviewKinds.Keys) + "> <board file> <col> <row>", RunPreview);
+    }
+
+    /// <summary>The shot preview of each kind that the preview job takes.</summary>
+    private static readonly Dictionary<string, Type> PreviewKinds = new Dictionary<string, Type>
+    {
+        { "single", typeof(SingleBubbleImpactAimline) }, { "rainbow", typeof(RainbowImpactAimline) },
+        { "hefty", typeof(HeftySuperImpactAimline) }, { "brainy", typeof(BrainySuperImpactAimline) },
+        { "smurfette", typeof(SmurfetteSuperImpactAimline) }, { "vzap", typeof(VerticalZapImpactAimline) },
+        { "hzap", typeof(HorizontalZapImpactAimline) }, { "clumsy", typeof(ClumsySuperImpactAimline) },
+        { "colorclear", typeof(ColorClearBoosterImpactAimline) }
+    };
+
+    /// <summary>The cell of the board whose centre is at the given world position.</summary>
+    private static string CellAt(Board board, Vector3 position)
+    {
+        for (int row = 0; row < board.rows; row++)
+            for (int col = 0; col < board.columns; col++)
+                if (Vector3.Distance(board.GetWorldPosition(VectorHex.FromColumnRowCoordinates(col, row)), position) < 0.01f)
+                    return "(" + col + "," + row + ")";
+        return position.ToString();
+    }
+
+    private static void RunPreview(string[] args)
+    {
+        Type kind;
+        if (!PreviewKinds.TryGetValue(Arg(args, 0, "kind"), out kind))
+            throw new ArgumentException("unknown preview kind " + args[0]);
+        var board = CreateBoardScene(0f);
+        LoadBubbles(board, Arg(args, 1, "board file"), CreateBubblePrefab());
+        var cell = VectorHex.FromColumnRowCoordinates(int.Parse(Arg(args, 2, "col"), CultureInfo.InvariantCulture),
+            int.Parse(Arg(args, 3, "row"), CultureInfo.InvariantCulture));
+
+        var shooter = new GameObject("BubbleShooter").AddComponent<BubbleShooter>();
+        new GameObject("ColorClearBoosterBubbleManager").AddComponent<ColorClearBoosterBubbleManager>().transform.SetParent(shooter.transform);
+        var launcher = new GameObject("BubbleLauncher").AddComponent<BubbleLauncher>();
+        launcher.transform.position = new Vector3(0f, -6f, 0f);
+        launcher.board = board;
+        launcher.bubbleQueue = launcher.gameObject.AddComponent<BubbleQueue>();
+        var bounce = new GameObject("BounceSuperBubble").AddComponent<BounceSuperBubble>();
+        launcher.bubbleQueue.activeBubble = bounce;
+
+        var preview = (BaseImpactAimline)new GameObject(kind.Name).AddComponent(kind);
+        foreach (var name in new[] { "empty", "filled", "landing" })
+        {
+            var field = kind.GetField(name == "landing" ? "m_landingOnBoardArtwork" : "m_impact" + char.ToUpper(name[0]) + name.Substring(1) + "Artwork",
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var art = new GameObject(name);
+            art.SetActive(false);
+            field?.SetValue(preview, art.AddComponent<BubbleArtPoolable>());
+        }
+        EngineLoop.Step(0.1f);
+
+        var impact = (Vector2)board.GetWorldPosition(cell);
+        preview.DrawImpactAimline(launcher, new[] { (Vector2)launcher.transform.position, impact }, impact, cell);
+        var markers = preview.GetComponentsInChildren<BubbleArtPoolable>();
+        Console.WriteLine(kind.Name + " landing at " + CellAt(board, impact) + ": " + markers.Length + " markers");
+        foreach (var marker in markers)
+            Console.WriteLine("  " + CellAt(board, marker.transform.position) + " " + marker.name.Replace("(Clone)", ""));
+        if (bounce.BubblesToPop != null)
+            Console.WriteLine("BounceSuperBubble will pop: " + string.Join(", ", bounce.BubblesToPop.Select(b => CellAt(board, b.transform.position))));
+        preview.ClearImpactAimline(launcher);
+        Console.WriteLine("after clear: " + preview.GetComponentsInChildren<BubbleArtPoolable>().Length + " markers");
     }
 
     private static Vector2 ParsePoint(string text)

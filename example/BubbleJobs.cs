@@ -58,7 +58,7 @@ public static partial class Program
         effect.SetActive(false);
         var prefab = new GameObject("ColoredBubble");
         prefab.SetActive(false);
-        prefab.AddComponent<Collider2D>();
+        prefab.AddComponent<CircleCollider2D>();
         var bubble = prefab.AddComponent<ColoredBubble>();
         bubble.artPrefab = art;
         bubble.artPlacement = prefab.transform;

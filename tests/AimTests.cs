@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using QuameVio.BubbleShooter;
+using QuameVio.Smurfs;
 using UnityEngine;
 using Xunit;
 
@@ -30,9 +31,10 @@ public class AimTests
         var board = new GameObject("Board").AddComponent<Board>();
         var path = System.IO.Path.GetTempFileName();
         System.IO.File.WriteAllLines(path, rows);
-        board.LoadLayout(path, (c, position) => new GameObject("bubble " + c).AddComponent<ColoredBubble>());
+        Program.LoadBubbles(board, path, Program.CreateBubblePrefab());
         var launcher = new GameObject("Launcher").AddComponent<BubbleLauncher>();
         launcher.board = board;
+        launcher.bubbleQueue = launcher.gameObject.AddComponent<BubbleQueue>();
         var preview = new GameObject("Preview").AddComponent<T>();
         foreach (var field in new[] { "m_impactEmptyArtwork", "m_impactFilledArtwork", "m_landingOnBoardArtwork" })
             if (typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic) != null)
@@ -120,5 +122,49 @@ public class AimTests
         var (wide, wideLauncher) = Setup<HorizontalZapImpactAimline>(new string('.', 30));
         Draw(wide, wideLauncher, 0, 0);
         Assert.Equal(21, Markers(wide).Length);
+    }
+
+    [Theory]
+    [InlineData(typeof(RainbowImpactAimline), 2, 2, 7, 3)]
+    [InlineData(typeof(RainbowImpactAimline), 0, 0, 3, 2)]
+    [InlineData(typeof(HeftySuperImpactAimline), 3, 3, 19, 1)]
+    [InlineData(typeof(BrainySuperImpactAimline), 5, 5, 17, 0)]
+    [InlineData(typeof(BrainySuperImpactAimline), 0, 5, 10, 3)]
+    [InlineData(typeof(SmurfetteSuperImpactAimline), 5, 10, 23, 0)]
+    public void AreaPreviewsMarkTheirShapeAndFewerAtTheEdge(System.Type kind, int col, int row, int markers, int filled)
+    {
+        var setup = typeof(AimTests).GetMethod(nameof(Setup), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(kind);
+        var rows = Enumerable.Repeat("rr........", 12).ToArray();
+        var pair = (System.Runtime.CompilerServices.ITuple)setup.Invoke(null, new object[] { rows });
+        var (preview, launcher) = ((BaseImpactAimline)pair[0], (BubbleLauncher)pair[1]);
+        Draw(preview, launcher, col, row);
+        Assert.Equal(markers, Markers(preview).Length);
+        Assert.Single(Markers(preview), "landingOnBoardArtwork(Clone)");
+        Assert.Equal(filled, Markers(preview).Count(m => m == "impactFilledArtwork(Clone)"));
+    }
+
+    [Fact]
+    public void ClumsyHandsTheBubblesOnItsPathToTheActiveBounceBubble()
+    {
+        var (preview, launcher) = Setup<ClumsySuperImpactAimline>("rb.", "...");
+        var bounce = new GameObject("bounce").AddComponent<BounceSuperBubble>();
+        launcher.bubbleQueue.activeBubble = bounce;
+        var cell = VectorHex.FromColumnRowCoordinates(0, 1);
+        Vector2 impact = launcher.board.GetWorldPosition(cell);
+        preview.DrawImpactAimline(launcher, new[] { impact + Vector2.down * 3f, impact }, impact, cell);
+        Assert.Equal(new[] { "blue", "red" }, bounce.BubblesToPop.Select(b => b.GetComponent<ColoredBubble>().bubbleColorMask.ToString()).OrderBy(c => c));
+        Assert.Equal(new[] { "impactEmptyArtwork(Clone)", "impactFilledArtwork(Clone)", "impactFilledArtwork(Clone)" }, Markers(preview));
+    }
+
+    [Fact]
+    public void ColorClearMarksTheHitColourButNotUnderFog()
+    {
+        var (preview, launcher) = Setup<ColorClearBoosterImpactAimline>("rbr", "brr");
+        var shooter = new GameObject("shooter").AddComponent<BubbleShooter>();
+        new GameObject("manager").AddComponent<ColorClearBoosterBubbleManager>().transform.SetParent(shooter.transform);
+        ((Board)launcher.board).SetCell(VectorHex.FromColumnRowCoordinates(2, 1), new GameObject("fog").AddComponent<FogBubble>(), 1);
+        EngineLoop.Step(0.1f);
+        Draw(preview, launcher, 0, 0);
+        Assert.Equal(new[] { "landingOnBoardArtwork(Clone)", "impactFilledArtwork(Clone)", "impactFilledArtwork(Clone)", "impactFilledArtwork(Clone)" }, Markers(preview));
     }
 }

@@ -8,5 +8,7 @@ namespace QuameVio.BubbleShooter
     public class BubbleLauncher : MonoBehaviour
     {
         public IBoard board { get; set; }
+
+        public BubbleQueue bubbleQueue;
     }
 }

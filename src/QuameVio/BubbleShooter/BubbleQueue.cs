@@ -18,6 +18,9 @@ namespace QuameVio.BubbleShooter
 
         public event Action<int, bool> BubbleCountChangeEvent;
 
+        /// <summary>The bubble loaded in the launcher, the next one to be shot.</summary>
+        public IBubble activeBubble { get; set; }
+
         private int m_bubbleCount;
         private bool m_hasBeenLow;
 
