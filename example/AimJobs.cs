@@ -56,10 +56,9 @@ public static partial class Program
         launcher.bubbleQueue.activeBubble = bounce;
 
         var preview = (BaseImpactAimline)new GameObject(kind.Name).AddComponent(kind);
-        foreach (var name in new[] { "empty", "filled", "landing" })
+        foreach (var (name, fieldName) in new[] { ("empty", "m_impactEmptyArtwork"), ("filled", "m_impactFilledArtwork"), ("landing", "m_landingOnBoardArtwork") })
         {
-            var field = kind.GetField(name == "landing" ? "m_landingOnBoardArtwork" : "m_impact" + char.ToUpper(name[0]) + name.Substring(1) + "Artwork",
-                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var field = kind.GetField(fieldName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             var art = new GameObject(name);
             art.SetActive(false);
             field?.SetValue(preview, art.AddComponent<BubbleArtPoolable>());
