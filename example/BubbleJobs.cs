@@ -82,16 +82,18 @@ public static partial class Program
         return board;
     }
 
-    /// <summary>Fills the board from a board file, one pooled ColoredBubble a letter.</summary>
+    /// <summary>Fills the board from a board file, one pooled ColoredBubble a letter; a capital
+    /// letter is a target bubble (type 1) of that colour.</summary>
     public static void LoadBubbles(Board board, string path, ColoredBubble prefab)
     {
         board.LoadLayout(path, (letter, position) =>
         {
             BubbleColorMask color;
-            if (!BubbleLetters.TryGetValue(letter, out color))
+            if (!BubbleLetters.TryGetValue(char.ToLowerInvariant(letter), out color))
                 throw new FormatException("unknown bubble letter '" + letter + "' in " + path);
             var bubble = PoolManager.GetInstance(prefab.gameObject).GetComponent<ColoredBubble>();
             bubble.bubbleColorMask = color;
+            bubble.bubbleType = char.IsUpper(letter) ? 1 : 0;
             return bubble;
         });
     }

@@ -68,5 +68,6 @@ public static partial class Program
         RegisterConsentJobs();
         RegisterLevelJobs();
         RegisterBubbleJobs();
+        RegisterHudJobs();
     }
 }

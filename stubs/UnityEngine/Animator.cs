@@ -27,5 +27,24 @@ namespace UnityEngine
         public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
         public void Play(string stateName) { playedStates.Add(stateName); }
         public void Play(string stateName, int layer, float normalizedTime) { playedStates.Add(stateName); }
+
+        /// <summary>The state last played; no state when none was.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { shortNameHash = playedStates.Count == 0 ? 0 : StringToHash(playedStates[playedStates.Count - 1]) };
+        }
+
+        public static int StringToHash(string name)
+        {
+            int hash = 17;
+            foreach (char c in name)
+                hash = hash * 31 + c;
+            return hash;
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public int shortNameHash;
     }
 }

@@ -29,6 +29,11 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material material;
+        public string sortingLayerName = "Default";
+    }
+
+    public class MeshRenderer : Renderer
+    {
     }
 
     public class SpriteRenderer : Renderer

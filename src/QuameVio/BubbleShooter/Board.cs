@@ -106,17 +106,30 @@ namespace QuameVio.BubbleShooter
 
         public int GetCellsNonAlloc(ref IBubble[] cells, VectorHex position)
         {
-            int count = 0;
             List<IBubble> layers;
-            if (m_cells.TryGetValue(position, out layers))
-                foreach (var bubble in layers)
-                {
-                    if (bubble == null)
-                        continue;
-                    if (cells == null || count >= cells.Length)
-                        Array.Resize(ref cells, count + 1);
-                    cells[count++] = bubble;
-                }
+            return m_cells.TryGetValue(position, out layers) ? AddBubbles(ref cells, 0, layers) : 0;
+        }
+
+        public int GetAllCellsNonAlloc(ref IBubble[] cells)
+        {
+            if (cells == null)
+                cells = new IBubble[0];
+            int count = 0;
+            foreach (var layers in m_cells.Values)
+                count = AddBubbles(ref cells, count, layers);
+            return count;
+        }
+
+        private static int AddBubbles(ref IBubble[] cells, int count, List<IBubble> layers)
+        {
+            foreach (var bubble in layers)
+            {
+                if (bubble == null)
+                    continue;
+                if (cells == null || count >= cells.Length)
+                    Array.Resize(ref cells, count + 1);
+                cells[count++] = bubble;
+            }
             return count;
         }
 

@@ -21,6 +21,10 @@ namespace QuameVio.BubbleShooter
         /// needed, and returns how many there are.</summary>
         int GetCellsNonAlloc(ref IBubble[] cells, VectorHex position);
 
+        /// <summary>Puts every bubble on the board, all layers, into cells, growing it when
+        /// needed, and returns how many there are.</summary>
+        int GetAllCellsNonAlloc(ref IBubble[] cells);
+
         IBubble GetCell(VectorHex position, int layer = 0);
     }
 }

@@ -15,6 +15,9 @@ namespace QuameVio.BubbleShooter
 
         int OnScreenRadius { get; }
 
+        /// <summary>The level data's code for the kind of bubble.</summary>
+        int bubbleType { get; }
+
         event Action<IBubble> PopEndEvent;
 
         void Pop();

@@ -108,7 +108,7 @@ namespace QuameVio.Lannodex
 		{
 			if (m_objectiveHud.quantityLeft > 0)
 			{
-				SonyLog.LogIt.Error (this, "Game won with " + m_objectiveHud.quantityLeft + " remaining. Level " + lannodexShooter.levelIndex);
+				SonyLog.Error (this, "Game won with " + m_objectiveHud.quantityLeft + " remaining. Level " + lannodexShooter.levelIndex);
 			}
 		}
 	}

@@ -3,7 +3,6 @@
  * events that each enabled instance listens to, and each handler sets its animator bool.
  */
 using System;
-using SonyLog;
 using UnityEngine;
 
 namespace QuameVio.Lannodex
