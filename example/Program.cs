@@ -69,5 +69,7 @@ public static partial class Program
         RegisterLevelJobs();
         RegisterBubbleJobs();
         RegisterHudJobs();
+        RegisterServiceJobs();
+        RegisterPlayerJobs();
     }
 }

@@ -6,5 +6,13 @@ namespace UnityEngine
     {
         /// <summary>Folder where the app keeps its own files between runs.</summary>
         public static string persistentDataPath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "PersistentData");
+        /// <summary>The build's version text, as the host's build settings give it.</summary>
+        public static string version = "1.0";
+    }
+
+    public static class SystemInfo
+    {
+        /// <summary>The device's id; the host sets it, here the machine's name.</summary>
+        public static string deviceUniqueIdentifier = System.Environment.MachineName;
     }
 }

@@ -99,6 +99,13 @@ namespace UnityEngine
             return s_objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_components.OfType<Behaviour>()).ToList();
         }
 
+        /// <summary>The app goes to the background (true) or comes back (false).</summary>
+        public static void PauseApplication(bool paused)
+        {
+            foreach (var b in ActiveBehaviours())
+                b.GetType().GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, new object[] { paused });
+        }
+
         private static object Call(Component target, string method)
         {
             var type = target.GetType();
