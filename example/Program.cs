@@ -71,5 +71,6 @@ public static partial class Program
         RegisterHudJobs();
         RegisterServiceJobs();
         RegisterPlayerJobs();
+        RegisterCloudJobs();
     }
 }

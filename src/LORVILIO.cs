@@ -63,7 +63,7 @@ public class LORVILIO : MonoBehaviour {
 			yield break;
 		}
 
-		request = new WWW(string.Format(GIGYA_URL, "register", "data="+WWW.EscapeURL(GetData())
+		request = new WWW(string.Format(GIGYA_URL, "register", "&data="+WWW.EscapeURL(GetData())
 			+ "&email="+WWW.EscapeURL(mProfileFields["email"].ToString())
 			+ "&password="+ GIGYA_UNIVERSAL_USER_PASSWORD
 			+ "&profile="+WWW.EscapeURL(GetProfile())

@@ -8,6 +8,15 @@ namespace UnityEngine
         public static string persistentDataPath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "PersistentData");
         /// <summary>The build's version text, as the host's build settings give it.</summary>
         public static string version = "1.0";
+        /// <summary>Whether the device has a network; the host sets it.</summary>
+        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
     }
 
     public static class SystemInfo

@@ -1,0 +1,87 @@
+using System;
+using System.Collections;
+using System.Text.Json;
+using System.Threading.Tasks;
+using CloudStore;
+using UnityEngine;
+
+namespace QuameVio.Smurfs
+{
+    /// <summary>
+    /// Keeps players in the cloud table SmurfsPlayers, keyed by playerId; a player can also be
+    /// found by facebookId. The answers come back through the callbacks on a later frame.
+    /// </summary>
+    public class SmurfsDynamoDB : MonoBehaviour
+    {
+        public static SmurfsDynamoDB Instance;
+
+        private CloudTable players;
+
+        private void Awake()
+        {
+            Instance = this;
+            players = new CloudTable("SmurfsPlayers");
+        }
+
+        /// <summary>
+        /// Answers (isSuccessful, notFound, isCorrupted, playerData); a failed request is tried
+        /// once more when retry is set.
+        /// </summary>
+        public void LoadPlayerById(Action<bool, bool, bool, SmurfsPlayerData> callback, string id, bool isFacebookId, bool retry)
+        {
+            Task<string> request = isFacebookId ? players.FindItemAsync("facebookId", id) : players.GetItemAsync(id);
+            StartCoroutine(WhenDone(request, () =>
+            {
+                if (request.IsFaulted)
+                {
+                    LogIt.Error(this, "Loading player " + id + " failed: " + request.Exception.InnerException.Message);
+                    if (retry)
+                    {
+                        LoadPlayerById(callback, id, isFacebookId, false);
+                    }
+                    else
+                    {
+                        callback(false, false, false, null);
+                    }
+                    return;
+                }
+                if (request.Result == null)
+                {
+                    callback(false, true, false, null);
+                    return;
+                }
+                SmurfsPlayerData playerData;
+                try
+                {
+                    playerData = SmurfsSaveService.FromJson(request.Result);
+                }
+                catch (JsonException e)
+                {
+                    LogIt.Error(this, "Player " + id + " is corrupted: " + e.Message);
+                    callback(false, false, true, null);
+                    return;
+                }
+                callback(true, false, false, playerData);
+            }));
+        }
+
+        public void SavePlayer(Action<bool> callback, SmurfsPlayerData playerData)
+        {
+            Task request = players.PutItemAsync(playerData.playerId, SmurfsSaveService.ToJson(playerData));
+            StartCoroutine(WhenDone(request, () =>
+            {
+                if (request.IsFaulted)
+                {
+                    LogIt.Error(this, "Saving player " + playerData.playerId + " failed: " + request.Exception.InnerException.Message);
+                }
+                callback(!request.IsFaulted);
+            }));
+        }
+
+        private static IEnumerator WhenDone(Task request, Action done)
+        {
+            yield return new WaitUntil(() => request.IsCompleted);
+            done();
+        }
+    }
+}
