@@ -72,5 +72,6 @@ public static partial class Program
         RegisterServiceJobs();
         RegisterPlayerJobs();
         RegisterCloudJobs();
+        RegisterBoosterJobs();
     }
 }

@@ -50,8 +50,12 @@ public static partial class Program
     {
         if (!File.Exists(path))
             throw new FileNotFoundException("no player data file " + path);
+        // The game keeps its save in its own folder: the given file is copied there first.
+        string savePath = Path.Combine(Application.persistentDataPath, "playerdata.json");
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.Copy(path, savePath, true);
         var saveService = new GameObject("SaveService").AddComponent<SmurfsSaveService>();
-        saveService.Init(path);
+        saveService.Init(savePath);
         return saveService;
     }
 

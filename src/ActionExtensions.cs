@@ -5,6 +5,12 @@ using System;
 /// </summary>
 public static class ActionExtensions
 {
+    public static void Dispatch(this Action action)
+    {
+        if (action != null)
+            action();
+    }
+
     public static void Dispatch<T>(this Action<T> action, T arg)
     {
         if (action != null)

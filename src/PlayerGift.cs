@@ -8,3 +8,12 @@ public class PlayerGift
     public PlayerGiftType type;
     public int amount;
 }
+
+/// <summary>What a gift holds.</summary>
+public enum PlayerGiftType
+{
+    Coins,
+    Smurfberries,
+    Hearts,
+    Booster
+}

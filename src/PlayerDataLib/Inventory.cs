@@ -14,5 +14,10 @@ namespace PlayerDataLib.Defs
             int quantity;
             return items.TryGetValue(item, out quantity) ? quantity : 0;
         }
+
+        public void Add(T item, int quantity)
+        {
+            items[item] = GetQuantity(item) + quantity;
+        }
     }
 }

@@ -29,6 +29,11 @@ namespace Sony
             Custom_Event("store", new Dictionary<string, object> { { "effector", effector }, { "sku", sku }, { "coins", coins }, { "requestor", requestor } });
         }
 
+        public static void VirtualPurchase_Event(string item, int coinCost, int quantity)
+        {
+            Custom_Event("virtualPurchase", new Dictionary<string, object> { { "item", item }, { "coinCost", coinCost }, { "quantity", quantity } });
+        }
+
         /// <summary>Reports the A/B cohorts the player is in.</summary>
         public static void ABTest_Event()
         {

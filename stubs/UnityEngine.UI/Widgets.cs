@@ -7,6 +7,7 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color = Color.white;
+        public Material material;
     }
 
     public class Text : Graphic

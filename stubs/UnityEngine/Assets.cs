@@ -5,6 +5,28 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>A data asset of the project.</summary>
+    public class ScriptableObject : Object
+    {
+    }
+
+    /// <summary>Assets under the project's Resources folders; the host adds them by path.</summary>
+    public static class Resources
+    {
+        private static readonly System.Collections.Generic.Dictionary<string, Object> s_assets = new System.Collections.Generic.Dictionary<string, Object>();
+
+        public static void Add(string path, Object asset)
+        {
+            s_assets[path] = asset;
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            Object asset;
+            return s_assets.TryGetValue(path, out asset) ? asset as T : null;
+        }
+    }
+
     public class AudioClip : Object
     {
         /// <summary>Length in seconds; the host sets it.</summary>

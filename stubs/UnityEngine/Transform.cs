@@ -84,8 +84,12 @@ namespace UnityEngine
             return m_children[index];
         }
 
+        /// <summary>The child of that name; a path such as "a/b" goes down one child a step.</summary>
         public Transform Find(string n)
         {
+            int slash = n.IndexOf('/');
+            if (slash >= 0)
+                return Find(n.Substring(0, slash))?.Find(n.Substring(slash + 1));
             foreach (var child in m_children)
                 if (child.name == n)
                     return child;

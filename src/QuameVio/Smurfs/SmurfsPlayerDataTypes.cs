@@ -67,5 +67,12 @@ namespace QuameVio.Smurfs
     public static class UserLevelStats
     {
         public static int currencySpentSoft;
+        public static bool boostersPurchased_extraBubbles;
+        public static bool boostersPurchased_starShower;
+        public static int boostersPurchased_verticalZap;
+        public static int boostersPurchased_horizontalZap;
+        public static int boostersPurchased_rainbowBubble;
+        public static int boostersPurchased_superfill;
+        public static int boostersPurchased_colorClear;
     }
 }
