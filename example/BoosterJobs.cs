@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using QuameVio;
 using QuameVio.BubbleShooter;
 using QuameVio.Frameworks.Localization;
 using QuameVio.MinimapEvent;

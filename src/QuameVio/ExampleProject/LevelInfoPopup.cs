@@ -1,3 +1,4 @@
+using QuameVio.BubbleShooter;
 using QuameVio.Frameworks.Localization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using QuameVio;
+using QuameVio.BubbleShooter;
 using QuameVio.Popups;
 using QuameVio.Smurfs;
 

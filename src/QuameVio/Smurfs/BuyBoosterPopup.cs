@@ -1,3 +1,4 @@
+using QuameVio.BubbleShooter;
 using UnityEngine;
 using UnityEngine.UI;
 

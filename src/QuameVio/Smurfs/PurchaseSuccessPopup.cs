@@ -1,4 +1,4 @@
-using QuameVio;
+using QuameVio.BubbleShooter;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,7 @@ using QuameVio.Popups;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace QuameVio
+namespace QuameVio.BubbleShooter
 {
     /// <summary>
     /// A popup: Open shows it and runs the intro (OnIntroStart, then OnIntroEnd), Close runs the
