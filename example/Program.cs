@@ -73,5 +73,6 @@ public static partial class Program
         RegisterPlayerJobs();
         RegisterCloudJobs();
         RegisterBoosterJobs();
+        RegisterStoreJobs();
     }
 }

@@ -990,14 +990,14 @@ public class GameConstants : MonoBehaviour
         // every occurrence of the prefix removed, so the prefix followed by CoinPack3 becomes
         // coinpack3 and returns 13000 by default. An id without the prefix is logged and then
         // compared unchanged, case included.
-        if(!productId.Contains("com.telbetra.smurfslostvillage."))
+        if(!productId.Contains("com.example.bubblestore."))
         {
             SonyLog.Error(instance, "Unable to recognize productId " + productId);
         }
         else
         {
             //Strip productId down to match CoinpackInfos.skuSuffix
-            shortenedProductId = productId.ToLower().Replace("com.telbetra.smurfslostvillage.", string.Empty);
+            shortenedProductId = productId.ToLower().Replace("com.example.bubblestore.", string.Empty);
         }
 
         // The first entry with an equal suffix wins, so if an update gives two packs the same sku,
@@ -1047,11 +1047,11 @@ public class GameConstants : MonoBehaviour
 
 			string shortenedProductId = productId;
 
-			if (!productId.Contains ("com.telbetra.smurfslostvillage.")) {
+			if (!productId.Contains ("com.example.bubblestore.")) {
 				SonyLog.Error (instance, "Unable to recognize productId " + productId);
 			} else {
 				//Strip productId down to match CoinpackInfos.skuSuffix
-				shortenedProductId = productId.ToLower ().Replace ("com.telbetra.smurfslostvillage.", string.Empty);
+				shortenedProductId = productId.ToLower ().Replace ("com.example.bubblestore.", string.Empty);
 			}
 
 			for (int i = 0; i < CoinpackInfos.Length; i++) {

@@ -55,7 +55,7 @@ public class ServiceTests
         Assert.Equal(1, events);
         Assert.True(loadedAtEvent);
         Assert.Equal(80, GameConstants.GetInt(GameConstants.Keys.BubblesRemainingScoreMultiplier));
-        Assert.Equal(1500, GameConstants.GetCoinQuantityForIap("com.telbetra.smurfslostvillage.CoinPack9"));
+        Assert.Equal(1500, GameConstants.GetCoinQuantityForIap("com.example.bubblestore.CoinPack9"));
         Assert.Null(GameConstants.iamSaleInfo);
         Application.version = "1.4.2";
         Assert.Equal(190, GameConstants.GetMaxLevel());

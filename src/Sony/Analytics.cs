@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using QuameVio.Purchasing;
 using QuameVio.Smurfs;
+using UnityEngine.Purchasing;
 
 namespace Sony
 {
@@ -32,6 +34,39 @@ namespace Sony
         public static void VirtualPurchase_Event(string item, int coinCost, int quantity)
         {
             Custom_Event("virtualPurchase", new Dictionary<string, object> { { "item", item }, { "coinCost", coinCost }, { "quantity", quantity } });
+        }
+
+        public static void Basic_Event(string eventName)
+        {
+            Custom_Event(eventName, new Dictionary<string, object>());
+        }
+
+        public static void IAP_STEP(string attemptId, string sku, IapStep step)
+        {
+            Custom_Event("iapStep", new Dictionary<string, object> { { "attemptId", attemptId }, { "sku", sku }, { "step", step } });
+        }
+
+        public static void IAP_FAILED(string attemptId, string sku, IapStep step, IapError error)
+        {
+            Custom_Event("iapFailed", new Dictionary<string, object> { { "attemptId", attemptId }, { "sku", sku }, { "step", step }, { "error", error } });
+        }
+
+        public static void Iap_Event(Product p)
+        {
+            Custom_Event("iap", new Dictionary<string, object> { { "sku", p.definition.id }, { "transactionId", p.transactionID }, { "price", p.metadata.localizedPrice } });
+        }
+
+        /// <summary>What a purchase grants: its pack's coins as CoinsSingle, then its bundle's boosters.</summary>
+        public static RewardData GetRewardDataForIAP(string sku)
+        {
+            var rewards = new RewardData();
+            rewards.boosters.Add(new BoosterReward { booster = BoosterType.CoinsSingle, quantity = GameConstants.GetCoinQuantityForIap(sku) });
+            IapBundleData? bundle = IAPBundleManager.GetIapBundleData(sku);
+            if (bundle != null)
+            {
+                rewards.boosters.AddRange(bundle.Value.BundleReward.boosters);
+            }
+            return rewards;
         }
 
         /// <summary>Reports the A/B cohorts the player is in.</summary>

@@ -6,10 +6,11 @@ using System.Text;
 using UnityEngine.Purchasing;
 using Sony;
 using UnityEngine;
+using QuameVio.Purchasing;
 
 namespace Sony
 {
-	public class IapVerification : MonoBehaviour
+	public class IapVerification : MonoBehaviour, IReceiptValidator
     {
         public static IapVerification Instance;
 
@@ -36,6 +37,16 @@ namespace Sony
             StartCoroutine(VerifyCR(p.definition.storeSpecificId, purchaseData, callback));
         }
 
+
+        public void Validate(Product p, Action<bool, Product> callback)
+        {
+            Verify(p, valid => callback(valid, p));
+        }
+
+        public void CancelRequest()
+        {
+            DoCancelRequest = true;
+        }
 
         public void Verify(string productId, string purchaseData, Action<bool> callback)
         {

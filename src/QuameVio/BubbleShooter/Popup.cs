@@ -47,6 +47,11 @@ namespace QuameVio.BubbleShooter
         {
         }
 
+        /// <summary>Per-frame hook for popups that poll, such as the coin store's purchase results.</summary>
+        protected virtual void Update()
+        {
+        }
+
         /// <summary>The device's back button closes the popup.</summary>
         protected virtual void OnBackButton()
         {

@@ -4,10 +4,8 @@ namespace QuameVio.Smurfs
     using System.Collections;
     using System.Collections.Generic;
 
-    using DG.Tweening;
     using Pickle;
     using Popups;
-    using Windowing;
 
     using UnityEngine;
     using UnityEngine.UI;
@@ -505,7 +503,7 @@ namespace QuameVio.Smurfs
                         return;
                     }
 
-                    MivilinInventory.AddCoins(quantity, CoinEffector.BUYCOINS);
+                    SmurfInventory.AddCoins(quantity, CoinEffector.BUYCOINS);
 
                     var iapBundle = IAPBundleManager.GetIapBundleData(sku);
 
