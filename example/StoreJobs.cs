@@ -63,8 +63,10 @@ public static partial class Program
             int plays = args.Length > 3 ? ParseInt(args, 3) : 1;
             for (int i = 0; i < plays; i++)
             {
-                Console.WriteLine(placement + ": enabled " + Advertising.IsPlacementEnabled(placement) + ", ready " + Advertising.IsPlacementReady(placement));
-                if (!Advertising.IsPlacementReady(placement))
+                // IsPlacementReady resets and saves the counters, so it is asked once a play.
+                bool ready = Advertising.IsPlacementReady(placement);
+                Console.WriteLine(placement + ": enabled " + Advertising.IsPlacementEnabled(placement) + ", ready " + ready);
+                if (!ready)
                     break;
                 Advertising.PlayRewardedVideo(placement, "reward", watched => Console.WriteLine("video finished, watched " + watched));
                 var data = SmurfsSaveService.Instance.playerData;
