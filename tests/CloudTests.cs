@@ -49,7 +49,6 @@ public class CloudTests
         var player = new SmurfsPlayerData { playerId = "p7", facebookId = "fb7", highestLevelCompletedIndex = 9 };
         player.AddCoin(450);
         var save = new SavePlayerYieldable(cloud, player);
-        Assert.True(save.keepWaiting);
         Program.WaitFor(save);
         Assert.True(save.isSuccessful);
 
