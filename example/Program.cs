@@ -74,5 +74,6 @@ public static partial class Program
         RegisterCloudJobs();
         RegisterBoosterJobs();
         RegisterStoreJobs();
+        RegisterShopJobs();
     }
 }

@@ -37,6 +37,16 @@ public class AudioManager : MonoBehaviour
         return true;
     }
 
+    /// <summary>Plays the clip as configured: a looping effect plays until it is stopped.</summary>
+    public bool PlaySoundEffect(AudioClip clip, AudioClipConfiguration config, out int id)
+    {
+        if (!PlaySoundEffect(clip, out id))
+            return false;
+        if (config.loop)
+            m_playingUntil[id] = float.PositiveInfinity;
+        return true;
+    }
+
     /// <summary>Plays the clip unless it was started less than a second ago.</summary>
     public void PlaySFXOnceWithinOneSecond(AudioClip clip)
     {
@@ -61,4 +71,11 @@ public class AudioManager : MonoBehaviour
     {
         bgmVolume = Mathf.Clamp01(volume);
     }
+}
+
+/// <summary>How an effect is played; a sting is a short piece of music played as an effect.</summary>
+public class AudioClipConfiguration
+{
+    public bool loop;
+    public bool isSting;
 }

@@ -47,7 +47,7 @@ public class DecorationDetailViewModel : BaseViewModel, IDecorationDetailViewMod
             }
         }
 
-        MivilinInventory.RemoveBerries(NpcPrice, BerryEffector.DECORPURCHASE, NpcData.id);
+        SmurfInventory.RemoveBerries(NpcPrice, BerryEffector.DECORPURCHASE, NpcData.id);
 
         if (BuyButtonAction != null)
         {
@@ -74,7 +74,7 @@ public class DecorationDetailViewModel : BaseViewModel, IDecorationDetailViewMod
     public bool CanUserPurchase()
     {
         bool canPurchase = false;
-        int berryBalance = SmurfsSaveService.Instance.playerData.GetUnadjustedMivilinBerries();
+        int berryBalance = SmurfsSaveService.Instance.playerData.GetUnadjustedSmurfBerries();
 
         if (berryBalance >= NpcPrice)
         {

@@ -36,6 +36,11 @@ namespace Sony
             Custom_Event("virtualPurchase", new Dictionary<string, object> { { "item", item }, { "coinCost", coinCost }, { "quantity", quantity } });
         }
 
+        public static void PinnedQuest_Event(PinnedQuestEffector effector, PinnedQuestData quest, int progress)
+        {
+            Custom_Event("pinnedQuest", new Dictionary<string, object> { { "effector", effector }, { "quest", quest.Id }, { "progress", progress }, { "amount", quest.PinnedQuestAmount } });
+        }
+
         public static void Basic_Event(string eventName)
         {
             Custom_Event(eventName, new Dictionary<string, object>());

@@ -2,6 +2,7 @@
 // on this machine (one folder per table under Root). Calls answer as tasks, as the cloud client
 // does, and fail with an exception for an empty key.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -47,22 +48,30 @@ namespace CloudStore
         /// <summary>The first item whose top-level string attribute has the value, or null.</summary>
         public Task<string> FindItemAsync(string attribute, string value)
         {
-            return Task.Run(() =>
+            return Task.Run(() => Matching(attribute, value).FirstOrDefault());
+        }
+
+        /// <summary>Every item whose top-level string attribute has the value.</summary>
+        public Task<string[]> QueryItemsAsync(string attribute, string value)
+        {
+            return Task.Run(() => Matching(attribute, value).ToArray());
+        }
+
+        private IEnumerable<string> Matching(string attribute, string value)
+        {
+            if (!Directory.Exists(m_folder))
+                return Enumerable.Empty<string>();
+            return Directory.GetFiles(m_folder, "*.json").Select(File.ReadAllText).Where(json =>
             {
-                if (!Directory.Exists(m_folder))
-                    return null;
-                return Directory.GetFiles(m_folder, "*.json").Select(File.ReadAllText).FirstOrDefault(json =>
+                try
                 {
-                    try
-                    {
-                        using (JsonDocument doc = JsonDocument.Parse(json))
-                            return doc.RootElement.TryGetProperty(attribute, out JsonElement e) && e.ValueKind == JsonValueKind.String && e.GetString() == value;
-                    }
-                    catch (JsonException)
-                    {
-                        return false;
-                    }
-                });
+                    using (JsonDocument doc = JsonDocument.Parse(json))
+                        return doc.RootElement.TryGetProperty(attribute, out JsonElement e) && e.ValueKind == JsonValueKind.String && e.GetString() == value;
+                }
+                catch (JsonException)
+                {
+                    return false;
+                }
             });
         }
     }

@@ -72,6 +72,8 @@ namespace UnityEngine.UI
     public class ScrollRect : Behaviour
     {
         public RectTransform content;
+        public RectTransform viewport;
+        public bool vertical = true;
     }
 
     public class GridLayoutGroup : Behaviour

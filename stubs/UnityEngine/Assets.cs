@@ -42,6 +42,7 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
+        public bool overrideSorting;
     }
 
     public class CanvasGroup : Behaviour

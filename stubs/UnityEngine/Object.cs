@@ -81,7 +81,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            var clone = (T)Cloner.Clone(original, null);
+            return Instantiate(original, position, rotation, null);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            var clone = (T)Cloner.Clone(original, parent);
             var t = Cloner.TransformOf(clone);
             if (t != null)
             {

@@ -4,6 +4,8 @@ namespace QuameVio.Smurfs
     public static class ActiveChallengeData
     {
         public static System.TimeSpan? timeRemaining;
+        public static Frameworks.ChallengeMode.ChallengeData challengeData;
+        public static int playerRank;
     }
 
     public static class ChallengeManager

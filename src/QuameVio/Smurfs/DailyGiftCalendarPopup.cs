@@ -1,8 +1,5 @@
 namespace QuameVio.Smurfs
 {
-    using DG.Tweening;
-
-    using Localization;
     using BubbleShooter;
 
     using UnityEngine;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using CloudStore;
@@ -17,10 +18,13 @@ namespace QuameVio.Smurfs
 
         private CloudTable players;
 
+        private CloudTable challengeScores;
+
         private void Awake()
         {
             Instance = this;
             players = new CloudTable("SmurfsPlayers");
+            challengeScores = new CloudTable("SmurfsChallengeScores");
         }
 
         /// <summary>
@@ -75,6 +79,31 @@ namespace QuameVio.Smurfs
                     LogIt.Error(this, "Saving player " + playerData.playerId + " failed: " + request.Exception.InnerException.Message);
                 }
                 callback(!request.IsFaulted);
+            }));
+        }
+
+        /// <summary>
+        /// Answers (isSuccessful, the player's entry) with the player's rank among the challenge's
+        /// scores: one more than the number of higher scores. A player without a score has no rank.
+        /// </summary>
+        public void GetChallengeRankForPlayer(string challengeId, string playerId, Action<bool, LeaderboardData> callback)
+        {
+            Task<string[]> request = challengeScores.QueryItemsAsync("challengeId", challengeId);
+            StartCoroutine(WhenDone(request, () =>
+            {
+                if (request.IsFaulted)
+                {
+                    LogIt.Error(this, "Ranking challenge " + challengeId + " failed: " + request.Exception.InnerException.Message);
+                    callback(false, null);
+                    return;
+                }
+                var entries = request.Result.Select(json => JsonSerializer.Deserialize<LeaderboardData>(json, new JsonSerializerOptions { IncludeFields = true })).ToList();
+                var entry = entries.Find(e => e.playerId == playerId);
+                if (entry != null)
+                {
+                    entry.playerRank = 1 + entries.Count(e => e.playerScore > entry.playerScore);
+                }
+                callback(entry != null, entry);
             }));
         }
 

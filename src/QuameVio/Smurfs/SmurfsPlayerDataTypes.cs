@@ -46,6 +46,12 @@ namespace QuameVio.Smurfs
         DECORPURCHASE
     }
 
+    /// <summary>What happened to a pinned quest.</summary>
+    public enum PinnedQuestEffector
+    {
+        PROGRESS
+    }
+
     /// <summary>What the player did in the coin store.</summary>
     public enum StoreEffectorEnum
     {

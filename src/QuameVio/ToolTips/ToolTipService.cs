@@ -39,6 +39,11 @@ namespace QuameVio.ToolTips
             return child == null ? null : child.GetComponent<T>();
         }
 
+        public void Open(ToolTip toolTip)
+        {
+            toolTip.OnOpen();
+        }
+
         public void OpenAt(ToolTip toolTip, Vector3 position)
         {
             toolTip.transform.position = position;
