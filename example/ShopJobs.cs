@@ -7,7 +7,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
-using QuameVio.Frameworks.Localization;
+using Facebook.Unity;
+using QuameVio.BubbleShooter;
+using QuameVio.Frameworks.ChallengeMode;
+using QuameVio.Popups;
 using QuameVio.Smurfs;
 using QuameVio.Smurfs.Collection;
 using QuameVio.ToolTips;
@@ -43,6 +46,44 @@ public static partial class Program
             SmurfsPlayerData player = SmurfsSaveService.Instance.playerData;
             Console.WriteLine("berries " + player.GetSmurfBerries() + "; stored: " + string.Join(", ", player.decorationInventory.items.Where(i => i.Value > 0).Select(i => i.Key + " " + i.Value)));
         });
+        Add("popup", "sendlives <friends.json> [ticks: all | FRIEND_ID | send ...] | lose <hearts> <streakActive> <previous> <current> [minimap] | challenge <playerId> [id=score ...] | dailygift <day> | copydata", args =>
+        {
+            new GameObject("Popups").AddComponent<NewPopupService>();
+            new GameObject("AudioManager").AddComponent<AudioManager>();
+            switch (Arg(args, 0, "popup"))
+            {
+                case "sendlives":
+                    RunSendLives(Arg(args, 1, "friends file"), args.Skip(2).ToArray());
+                    break;
+                case "lose":
+                    var lose = OpenLosePopup(ParseInt(args, 1), bool.Parse(Arg(args, 2, "streak active")), ParseInt(args, 3), ParseInt(args, 4), args.Contains("minimap"));
+                    Console.WriteLine("lose: " + DescribePopup(lose) + "; hearts " + string.Join(" ", lose.m_heartSprites.Select(h => h.color == Color.white ? "white" : "black"))
+                        + "; streak " + lose.transform.Find("m_streakAnimator").GetComponent<Animator>().GetInteger("From") + " to " + lose.transform.Find("m_streakAnimator").GetComponent<Animator>().GetInteger("To"));
+                    break;
+                case "challenge":
+                    var challenge = OpenChallengeEnd(Arg(args, 1, "player id"), args.Skip(2).ToDictionary(a => a.Split('=')[0], a => int.Parse(a.Split('=')[1], CultureInfo.InvariantCulture)));
+                    Console.WriteLine("challenge: " + DescribePopup(challenge) + "; rank " + ActiveChallengeData.playerRank);
+                    break;
+                case "dailygift":
+                    var gift = Build<DailyGiftCalendarPopup>("DailyGiftCalendarPopup", NewPopupService.Instance.transform);
+                    var animators = Enumerable.Range(1, 7).Select(day => new GameObject("Day" + day).AddComponent<Animator>()).ToArray();
+                    SetSerialized(gift, "m_giftAnimators", animators);
+                    gift.dailyGiftDay = ParseInt(args, 1);
+                    NewPopupService.Instance.OpenAndGoToFrontOfQueue(gift);
+                    Console.WriteLine("day " + gift.dailyGiftDay + ": " + string.Join(", ", animators.Select(a => a.name + (a.GetBool("IsCollected") ? " collected" : " waiting") + (a.GetBool("IsInstant") ? "" : " now"))));
+                    break;
+                case "copydata":
+                    var copy = Build<CopyPlayerDataDebugPopup>("CopyPlayerDataDebugPopup", NewPopupService.Instance.transform);
+                    copy.CloseEvent += () => NewPopupService.Instance.ClosePopup(copy);
+                    NewPopupService.Instance.OpenAndGoToFrontOfQueue(copy);
+                    Console.WriteLine("copydata: " + DescribePopup(copy));
+                    copy.transform.Find("m_closeButton").GetComponent<Button>().onClick.Invoke();
+                    Console.WriteLine("after close: " + (copy.gameObject.activeSelf ? "open" : "closed"));
+                    break;
+                default:
+                    throw new ArgumentException("unknown popup " + args[0]);
+            }
+        });
         Add("coins", "<delta> <value>", args =>
         {
             int delta = ParseInt(args, 0), value = ParseInt(args, 1);
@@ -76,6 +117,122 @@ public static partial class Program
         });
     }
 
+    /// <summary>Whether the popup is open, with its texts and the parts it shows.</summary>
+    public static string DescribePopup(Component popup)
+    {
+        var texts = popup.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.name + " \"" + t.text + "\"");
+        var shown = popup.GetComponentsInChildren<Transform>().Where(t => t.gameObject.activeInHierarchy).Where(t => t.name.EndsWith("Object") || t.name.EndsWith("Parent") || t.name.EndsWith("Screen")).Select(t => t.name);
+        return (popup.gameObject.activeSelf ? "open" : "closed") + ", texts: " + string.Join(", ", texts) + ", shown: " + string.Join(", ", shown);
+    }
+
+    /// <summary>
+    /// Opens the send-lives popup for the friends in the file (id to name), applies the ticks and
+    /// sends with the send button; after a send the popup closes and opens again.
+    /// </summary>
+    public static SendLivesPopup RunSendLives(string friendsFile, string[] ticks)
+    {
+        if (!File.Exists(friendsFile))
+            throw new FileNotFoundException("no friends file " + friendsFile);
+        FB.Friends.Clear();
+        foreach (var friend in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(friendsFile)))
+            FB.Friends.Add(friend.Key, friend.Value);
+        if (SmurfsSaveService.Instance == null)
+            new GameObject("SaveService").AddComponent<SmurfsSaveService>().Init(Path.Combine(Application.persistentDataPath, "playerdata.json"));
+        var services = new GameObject("Facebook");
+        services.AddComponent<FbService>();
+        services.AddComponent<TransactionalManager>();
+        var itemPrefab = BuildPrefab<SendLivesItem>("SendLivesItem");
+        var popup = Build<SendLivesPopup>("SendLivesPopup", NewPopupService.Instance.transform);
+        SetSerialized(popup, "m_sendLivesItemPrefab", itemPrefab);
+        var send = popup.transform.Find("m_sendLivesButton").GetComponent<Button>();
+        send.onClick.AddListener(popup.HandleSendLivesButtonClick);
+        popup.CloseEvent += () =>
+        {
+            Console.WriteLine("closed");
+            NewPopupService.Instance.ClosePopup(popup);
+        };
+        NewPopupService.Instance.OpenAndGoToFrontOfQueue(popup);
+        Console.WriteLine("friends: " + SendLivesState(popup));
+        foreach (var tick in ticks)
+        {
+            if (tick == "all")
+                popup.transform.Find("m_selectAllToggle").GetComponent<Toggle>().isOn ^= true;
+            else if (tick == "send")
+            {
+                send.onClick.Invoke();
+                Console.WriteLine("requests: " + string.Join("; ", FB.SentRequests.Select(r => string.Join(" ", r.To) + " \"" + r.Message + "\""))
+                    + "; messages: " + string.Join(", ", Messaging.MessagingService.Outbox.Select(m => m.Type + " to " + m.To)));
+                if (!popup.gameObject.activeSelf)
+                    NewPopupService.Instance.OpenAndGoToFrontOfQueue(popup);
+            }
+            else
+            {
+                var toggle = SendLivesItems(popup).First(i => i.Find("m_nameText").GetComponent<Text>().text == FB.Friends[tick]).Find("m_toggle").GetComponent<Toggle>();
+                toggle.isOn = !toggle.isOn;
+            }
+            Console.WriteLine(tick + ": " + SendLivesState(popup));
+        }
+        return popup;
+    }
+
+    private static IEnumerable<Transform> SendLivesItems(SendLivesPopup popup)
+    {
+        return popup.transform.Find("m_sendLivesGrid").Cast<Transform>().Where(t => t.GetComponent<SendLivesItem>() != null);
+    }
+
+    /// <summary>The friends listed, ticked ones marked, and whether sending is on.</summary>
+    public static string SendLivesState(SendLivesPopup popup)
+    {
+        var items = SendLivesItems(popup).Select(i => i.Find("m_nameText").GetComponent<Text>().text + (i.Find("m_toggle").GetComponent<Toggle>().isOn ? " [x]" : " [ ]")).ToList();
+        var button = popup.transform.Find("m_sendLivesButton").GetComponent<Button>();
+        return (items.Count == 0 ? "none" : string.Join(", ", items)) + (popup.transform.Find("m_noFriendsParent").gameObject.activeSelf ? ", no friends shown" : "")
+            + "; send " + (button.interactable ? "on" : "off") + (popup.transform.Find("m_sendLivesGraphic_enabled").gameObject.activeSelf ? " (lit)" : "");
+    }
+
+    public static SmurfLosePopup OpenLosePopup(int hearts, bool streakActive, int previousStreak, int currentStreak, bool minimap)
+    {
+        BaseGameInitializer.SetLevelConfiguration("isMiniMapLevel", minimap);
+        var popup = Build<SmurfLosePopup>("SmurfLosePopup", NewPopupService.Instance.transform);
+        popup.m_heartSprites = Enumerable.Range(1, 5).Select(i => new GameObject("Heart" + i).AddComponent<Image>()).ToArray();
+        popup.m_loseMusic = new AudioClip { name = "LoseSting", length = 3f };
+        popup.heartCount = hearts;
+        popup.UpdateData(streakActive, previousStreak, currentStreak);
+        NewPopupService.Instance.OpenAndGoToFrontOfQueue(popup);
+        return popup;
+    }
+
+    /// <summary>Opens the challenge end popup once the challenge's scores (player id to score) are on the server.</summary>
+    public static ChallengeEndPopup OpenChallengeEnd(string playerId, Dictionary<string, int> scores)
+    {
+        ActiveChallengeData.challengeData = new ChallengeData { ID = "challenge-1" };
+        var table = new CloudStore.CloudTable("SmurfsChallengeScores");
+        foreach (var score in scores)
+            table.PutItemAsync("challenge-1_" + score.Key, JsonSerializer.Serialize(new { challengeId = "challenge-1", playerId = score.Key, playerScore = score.Value })).Wait();
+        new GameObject("Cloud").AddComponent<SmurfsDynamoDB>();
+        var popup = Build<ChallengeEndPopup>("ChallengeEndPopup", NewPopupService.Instance.transform);
+        popup.RankNotFoundEvent += () => Console.WriteLine("rank not found");
+        popup.InitPopup(playerId);
+        NewPopupService.Instance.OpenAndGoToFrontOfQueue(popup);
+        bool notFound = false;
+        popup.RankNotFoundEvent += () => notFound = true;
+        for (int frame = 0; frame < 1000 && !notFound && popup.transform.Find("m_loadingScreen").gameObject.activeSelf; frame++)
+        {
+            EngineLoop.Step();
+            System.Threading.Thread.Sleep(1);
+        }
+        return popup;
+    }
+
+    /// <summary>An active prefab under an inactive holder, as an asset waits outside the scene.</summary>
+    private static T BuildPrefab<T>(string name) where T : Component
+    {
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var prefab = Build<T>(name, prefabs.transform);
+        prefab.gameObject.SetActive(true);
+        return prefab;
+    }
+
     private static bool s_paneLoaded;
 
     /// <summary>
@@ -97,11 +254,7 @@ public static partial class Program
         Build<ToolTipText>("NotEnoughCurrencyToolTip", tooltips.transform).toolTipText.id = "NotEnoughCurrency_Text";
         Build<QuestProgressToolTip>("QuestProgressToolTip", tooltips.transform);
 
-        // The item prefab waits under an inactive holder, as an asset would.
-        var prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        var itemPrefab = Build<NpcItemView>("NpcItemView", prefabs.transform);
-        itemPrefab.gameObject.SetActive(true);
+        var itemPrefab = BuildPrefab<NpcItemView>("NpcItemView");
         var pane = Build<DecorationsPaneView>("DecorationsPane", null);
         pane.transform.Find("m_npcItemView").gameObject.SetActive(false);
         SetSerialized(pane, "m_npcItemView", itemPrefab);

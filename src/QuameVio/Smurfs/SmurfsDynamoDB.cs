@@ -109,6 +109,8 @@ namespace QuameVio.Smurfs
 
         private static IEnumerator WhenDone(Task request, Action done)
         {
+            // Answers never come back in the frame that asked, however fast the request was.
+            yield return null;
             yield return new WaitUntil(() => request.IsCompleted);
             done();
         }
