@@ -17,7 +17,7 @@ public class ServiceTests
         EngineLoop.Reset();
     }
 
-    private static string WriteTemp(string json)
+    internal static string WriteTemp(string json)
     {
         string path = Path.GetTempFileName();
         File.WriteAllText(path, json);
