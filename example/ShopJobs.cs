@@ -28,10 +28,12 @@ public static partial class Program
 
     private static void RegisterShopJobs()
     {
-        Add("decor", "<collection.json> <playerdata.json> [buy ITEM]", args =>
+        Add("decor", "<collection.json> <playerdata.json> [buy ITEM | tutorial]", args =>
         {
             var pane = OpenDecorations(Arg(args, 0, "collection file"), Arg(args, 1, "player data file"));
             Console.WriteLine("tabs: " + DescribeTabs(pane));
+            if (args.Length > 2 && args[2] == "tutorial")
+                RunDecorationsTutorial(pane);
             foreach (Transform tab in DecorationTabs(pane))
             {
                 bool locked = tab.Find("Lock").GetComponent<Animator>().GetBool("isLocked");
@@ -43,6 +45,7 @@ public static partial class Program
             }
             if (args.Length > 2 && args[2] == "buy")
                 BuyDecoration(pane, Arg(args, 3, "decoration to buy"));
+
             SmurfsPlayerData player = SmurfsSaveService.Instance.playerData;
             Console.WriteLine("berries " + player.GetSmurfBerries() + "; stored: " + string.Join(", ", player.decorationInventory.items.Where(i => i.Value > 0).Select(i => i.Key + " " + i.Value)));
         });
@@ -259,6 +262,7 @@ public static partial class Program
         pane.transform.Find("m_npcItemView").gameObject.SetActive(false);
         SetSerialized(pane, "m_npcItemView", itemPrefab);
         pane.transform.Find("scrollRect").gameObject.AddComponent<RectTransform>();
+        SetSerialized(pane, "m_fakePinkHouseParent", pane.transform.Find("m_fakePinkHouseParent").gameObject.AddComponent<RectTransform>());
         var tabType = typeof(DecorationsPaneView).GetNestedType("LocationDecorationUIObject", BindingFlags.NonPublic);
         var tabs = Array.CreateInstance(tabType, collection.locations.Count);
         Transform tabStrip = pane.transform.Find("m_bottomScrollRect/content");
@@ -330,6 +334,28 @@ public static partial class Program
     {
         var tip = ToolTipService.instance.transform.Find(name);
         return tip.gameObject.activeSelf ? "tooltip \"" + string.Join(" ", tip.GetComponentsInChildren<Text>().Select(t => t.text)) + "\"" : "no " + name;
+    }
+
+    /// <summary>
+    /// Walks the pane's purchase tutorial as the tutorial would: the copy of the gate laid over the
+    /// real one is clicked, then the free purchase button.
+    /// </summary>
+    public static void RunDecorationsTutorial(DecorationsPaneView pane)
+    {
+        var copy = pane.transform.Find("m_fakePinkHouseParent").GetComponentInChildren<NpcItemView>();
+        if (copy == null)
+        {
+            Console.WriteLine("tutorial: already shown");
+            return;
+        }
+        pane.SetupPurchaseFTUE1(() => pane.SetupPurchaseFTUE2(() => Console.WriteLine("tutorial: free purchase pressed")));
+        EngineLoop.Run(3);
+        copy.transform.Find("m_button").GetComponent<Button>().onClick.Invoke();
+        Transform detail = pane.transform.Find("m_decorationDetailView");
+        Console.WriteLine("tutorial: " + detail.Find("m_npcName").GetComponent<Text>().text + " for " + detail.Find("m_npcPrice").GetComponent<Text>().text);
+        pane.transform.Find("m_fakePurchaseButtonParent").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Run(2);
+        Console.WriteLine("after tutorial: " + DescribeDecorations(pane) + (detail.gameObject.activeSelf ? "; detail open" : ""));
     }
 
     public static void ClickDecorationTab(DecorationsPaneView pane, string locationId)

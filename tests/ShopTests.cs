@@ -69,12 +69,20 @@ public class ShopTests
     }
 
     [Fact]
-    public void UntilTheTutorialIsShownThePaneOpensOnTheVillageWithACopyOfTheGate()
+    public void UntilTheTutorialIsShownThePaneOpensOnTheVillageAndGivesTheGateFree()
     {
-        var pane = OpenDecorations("{\"highestLevelCompletedIndex\": 9, \"CurrentCollectionLocationId\": \"forest\"}");
+        var pane = OpenDecorations("{\"highestLevelCompletedIndex\": 9, \"CurrentCollectionLocationId\": \"forest\", \"smurfBerryTransactions\": {\"r\": 30}}");
         Assert.StartsWith("villageLocation open selected", Program.DescribeTabs(pane));
         Assert.Equal("HeartGateDecor", pane.transform.Find("m_fakePinkHouseParent").GetComponentInChildren<NpcItemView>().ViewModel.NpcData.id);
         Assert.True(pane.transform.Find("m_ftueScrimObject").gameObject.activeSelf);
+
+        Program.RunDecorationsTutorial(pane);
+        Assert.Equal("Free", pane.transform.Find("m_decorationDetailView/m_npcPrice").GetComponent<Text>().text);
+        var player = SmurfsSaveService.Instance.playerData;
+        Assert.Equal(1, player.decorationInventory.GetQuantity("HeartGateDecor"));
+        Assert.Equal(30, player.GetSmurfBerries());
+        Assert.False(pane.transform.Find("m_decorationDetailView").gameObject.activeSelf);
+        Assert.False(pane.transform.Find("m_ftueScrimObject").gameObject.activeSelf);
     }
 
     [Fact]
