@@ -68,11 +68,7 @@ public static partial class Program
                     Console.WriteLine("challenge: " + DescribePopup(challenge) + "; rank " + ActiveChallengeData.playerRank);
                     break;
                 case "dailygift":
-                    var gift = Build<DailyGiftCalendarPopup>("DailyGiftCalendarPopup", NewPopupService.Instance.transform);
-                    var animators = Enumerable.Range(1, 7).Select(day => new GameObject("Day" + day).AddComponent<Animator>()).ToArray();
-                    SetSerialized(gift, "m_giftAnimators", animators);
-                    gift.dailyGiftDay = ParseInt(args, 1);
-                    NewPopupService.Instance.OpenAndGoToFrontOfQueue(gift);
+                    var gift = OpenDailyGift(ParseInt(args, 1), out Animator[] animators);
                     Console.WriteLine("day " + gift.dailyGiftDay + ": " + string.Join(", ", animators.Select(a => a.name + (a.GetBool("IsCollected") ? " collected" : " waiting") + (a.GetBool("IsInstant") ? "" : " now"))));
                     break;
                 case "copydata":
@@ -202,6 +198,17 @@ public static partial class Program
         popup.UpdateData(streakActive, previousStreak, currentStreak);
         NewPopupService.Instance.OpenAndGoToFrontOfQueue(popup);
         return popup;
+    }
+
+    /// <summary>Opens the daily gift calendar with dailyGiftDay set to the value; one animator a day.</summary>
+    public static DailyGiftCalendarPopup OpenDailyGift(int day, out Animator[] days)
+    {
+        var gift = Build<DailyGiftCalendarPopup>("DailyGiftCalendarPopup", NewPopupService.Instance.transform);
+        days = Enumerable.Range(1, 7).Select(d => new GameObject("Day" + d).AddComponent<Animator>()).ToArray();
+        SetSerialized(gift, "m_giftAnimators", days);
+        gift.dailyGiftDay = day;
+        NewPopupService.Instance.OpenAndGoToFrontOfQueue(gift);
+        return gift;
     }
 
     /// <summary>Opens the challenge end popup once the challenge's scores (player id to score) are on the server.</summary>

@@ -178,12 +178,8 @@ public class ShopTests
     public void DailyGiftCalendarMarksTheDaysBeforeAndCollectsTodayAfterTheIntro()
     {
         new GameObject("Popups").AddComponent<NewPopupService>();
-        var gift = Program.Build<DailyGiftCalendarPopup>("Gift", NewPopupService.Instance.transform);
-        var days = Enumerable.Range(1, 7).Select(d => new GameObject("Day" + d).AddComponent<Animator>()).ToArray();
-        typeof(DailyGiftCalendarPopup).GetField("m_giftAnimators", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(gift, days);
-        gift.dailyGiftDay = 9;
+        var gift = Program.OpenDailyGift(9, out Animator[] days);
         Assert.Equal(3, gift.dailyGiftDay);
-        NewPopupService.Instance.OpenAndGoToFrontOfQueue(gift);
         Assert.Equal(new[] { true, true, true, false, false, false, false }, days.Select(d => d.GetBool("IsCollected")));
         Assert.Equal(new[] { true, true, false, true, true, true, true }, days.Select(d => d.GetBool("IsInstant")));
     }
