@@ -225,7 +225,7 @@ public static partial class Program
         NewPopupService.Instance.OpenAndGoToFrontOfQueue(popup);
         bool notFound = false;
         popup.RankNotFoundEvent += () => notFound = true;
-        for (int frame = 0; frame < 1000 && !notFound && popup.transform.Find("m_loadingScreen").gameObject.activeSelf; frame++)
+        for (int frame = 0; frame < 10000 && !notFound && popup.transform.Find("m_loadingScreen").gameObject.activeSelf; frame++)
         {
             EngineLoop.Step();
             System.Threading.Thread.Sleep(1);
