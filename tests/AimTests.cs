@@ -29,9 +29,7 @@ public class AimTests
     private static (T preview, BubbleLauncher launcher) Setup<T>(params string[] rows) where T : BaseImpactAimline
     {
         var board = new GameObject("Board").AddComponent<Board>();
-        var path = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllLines(path, rows);
-        Program.LoadBubbles(board, path, Program.CreateBubblePrefab());
+        Program.LoadBubbles(board, ServiceTests.WriteTemp(string.Join("\n", rows)), Program.CreateBubblePrefab());
         var launcher = new GameObject("Launcher").AddComponent<BubbleLauncher>();
         launcher.board = board;
         launcher.bubbleQueue = launcher.gameObject.AddComponent<BubbleQueue>();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using QuameVio.BubbleShooter;
 using QuameVio.Popups;
@@ -19,9 +18,7 @@ public class BoosterTests
 
     private static SmurfLevelInfoPopup Open(string player, string layout = "normal")
     {
-        string path = Path.GetTempFileName();
-        File.WriteAllText(path, player);
-        return Program.OpenLevelInfo(Program.ReadJsonLevel(Level), path, layout);
+        return Program.OpenLevelInfo(Program.ReadJsonLevel(Level), ServiceTests.WriteTemp(player), layout);
     }
 
     private static HashSet<BoosterType> StartBoosters()

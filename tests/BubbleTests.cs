@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using QuameVio.BubbleShooter;
 using UnityEngine;
@@ -20,9 +19,7 @@ public class BubbleTests
 
     private List<BaseBubble> Load(params string[] rows)
     {
-        var path = Path.GetTempFileName();
-        File.WriteAllLines(path, rows);
-        Program.LoadBubbles(m_board, path, m_prefab);
+        Program.LoadBubbles(m_board, ServiceTests.WriteTemp(string.Join("\n", rows)), m_prefab);
         return m_board.GetComponentsInChildren<BaseBubble>().OrderBy(b => b.row).ThenBy(b => b.col).ToList();
     }
 

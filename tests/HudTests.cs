@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using QuameVio.BubbleShooter;
 using QuameVio.Lannodex;
@@ -104,9 +103,7 @@ public class HudTests
     public void ObjectiveHudCountsTargetBubblesAndLogsAWinWithBubblesLeft()
     {
         var board = Program.CreateBoardScene(0f);
-        var path = Path.GetTempFileName();
-        File.WriteAllLines(path, new[] { "rRB", "gY" });
-        Program.LoadBubbles(board, path, Program.CreateBubblePrefab());
+        Program.LoadBubbles(board, ServiceTests.WriteTemp("rRB\ngY"), Program.CreateBubblePrefab());
         var mode = new GameObject("Mode").AddComponent<LannodexBubbleShooter>();
         mode.levelData = new Program.JsonLevel { GameMode = GameMode.PopBubbles.ToString() };
         mode.Board = board;

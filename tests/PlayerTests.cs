@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using QuameVio.Smurfs;
 using Sony;
@@ -15,9 +14,7 @@ public class PlayerTests
 
     private static SmurfsPlayerData Load(string json)
     {
-        string path = Path.GetTempFileName();
-        File.WriteAllText(path, json);
-        return Program.LoadPlayer(path).playerData;
+        return Program.LoadPlayer(ServiceTests.WriteTemp(json)).playerData;
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using QuameVio.Purchasing;
 using QuameVio.Services;
 using QuameVio.Smurfs;
@@ -75,9 +74,7 @@ public class StoreTests
     [Fact]
     public void RewardedVideoCountsViewsUpToTheDailyCap()
     {
-        string file = Path.GetTempFileName();
-        File.WriteAllText(file, "{\"lastLevelCompleted\": 20}");
-        Program.LoadPlayer(file);
+        Program.LoadPlayer(ServiceTests.WriteTemp("{\"lastLevelCompleted\": 20}"));
         Program.StartServices();
         new GameObject("audio").AddComponent<AudioManager>();
         SmurfsSaveService.cloudSyncSuccessful = true;
@@ -98,10 +95,8 @@ public class StoreTests
     [Fact]
     public void CoinStoreGrantsThePackOnlyWhenPaid()
     {
-        string player = Path.GetTempFileName();
-        File.WriteAllText(player, "{\"coinTransactions\": {\"start\": 100}}");
-        string resources = Path.GetTempFileName();
-        File.WriteAllText(resources, "{\"COINPACK1\": {\"sku\": \"coinpack1\", \"amount\": 500}}");
+        string player = ServiceTests.WriteTemp("{\"coinTransactions\": {\"start\": 100}}");
+        string resources = ServiceTests.WriteTemp("{\"COINPACK1\": {\"sku\": \"coinpack1\", \"amount\": 500}}");
         var popup = Program.OpenCoinStore(resources, player);
         var results = new System.Collections.Generic.List<string>();
         popup.PurchaseSuccessful += sku => results.Add("paid");
