@@ -60,8 +60,9 @@ public static partial class Program
                     break;
                 case "lose":
                     var lose = OpenLosePopup(ParseInt(args, 1), bool.Parse(Arg(args, 2, "streak active")), ParseInt(args, 3), ParseInt(args, 4), args.Contains("minimap"));
+                    var streak = lose.transform.Find("m_streakAnimator").GetComponent<Animator>();
                     Console.WriteLine("lose: " + DescribePopup(lose) + "; hearts " + string.Join(" ", lose.m_heartSprites.Select(h => h.color == Color.white ? "white" : "black"))
-                        + "; streak " + lose.transform.Find("m_streakAnimator").GetComponent<Animator>().GetInteger("From") + " to " + lose.transform.Find("m_streakAnimator").GetComponent<Animator>().GetInteger("To"));
+                        + "; streak " + streak.GetInteger("From") + " to " + streak.GetInteger("To"));
                     break;
                 case "challenge":
                     var challenge = OpenChallengeEnd(Arg(args, 1, "player id"), args.Skip(2).ToDictionary(a => a.Split('=')[0], a => int.Parse(a.Split('=')[1], CultureInfo.InvariantCulture)));
@@ -378,12 +379,13 @@ public static partial class Program
     /// <summary>Opens the decoration's tab and its detail view, prints what the view shows and presses buy.</summary>
     public static void BuyDecoration(DecorationsPaneView pane, string decorationId)
     {
-        ClickDecorationTab(pane, DecorationTabs(pane).First(tab =>
+        Func<Transform> find = () => pane.transform.Find("m_gridParent").Cast<Transform>().FirstOrDefault(t => t.GetComponent<NpcItemView>().ViewModel.NpcData.id == decorationId);
+        Transform item = find();
+        foreach (Transform tab in DecorationTabs(pane).TakeWhile(tab => item == null))
         {
             ClickDecorationTab(pane, tab.name);
-            return pane.transform.Find("m_gridParent").Cast<Transform>().Any(t => t.GetComponent<NpcItemView>().ViewModel.NpcData.id == decorationId);
-        }).name);
-        var item = pane.transform.Find("m_gridParent").Cast<Transform>().First(t => t.GetComponent<NpcItemView>().ViewModel.NpcData.id == decorationId);
+            item = find();
+        }
         item.Find("m_button").GetComponent<Button>().onClick.Invoke();
         EngineLoop.Run(2);
         Transform detail = pane.transform.Find("m_decorationDetailView");

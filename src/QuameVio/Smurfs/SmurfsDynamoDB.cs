@@ -16,6 +16,8 @@ namespace QuameVio.Smurfs
     {
         public static SmurfsDynamoDB Instance;
 
+        private static readonly JsonSerializerOptions LeaderboardJson = new JsonSerializerOptions { IncludeFields = true };
+
         private CloudTable players;
 
         private CloudTable challengeScores;
@@ -97,7 +99,7 @@ namespace QuameVio.Smurfs
                     callback(false, null);
                     return;
                 }
-                var entries = request.Result.Select(json => JsonSerializer.Deserialize<LeaderboardData>(json, new JsonSerializerOptions { IncludeFields = true })).ToList();
+                var entries = request.Result.Select(json => JsonSerializer.Deserialize<LeaderboardData>(json, LeaderboardJson)).ToList();
                 var entry = entries.Find(e => e.playerId == playerId);
                 if (entry != null)
                 {
