@@ -31,6 +31,12 @@ public static partial class Program
                 PressLevelInfoButton(popup, press);
                 Console.WriteLine("after " + press + ":\n" + DescribeLevelInfo(popup));
             }
+            // A purchase saves the player to the cloud, which answers on later frames.
+            for (int frame = 0; frame < 200; frame++)
+            {
+                EngineLoop.Step();
+                System.Threading.Thread.Sleep(5);
+            }
         });
         Add("leaderboard", "<playerId> <facebookId> <rank> <score> <crowns>", args =>
         {
@@ -111,6 +117,7 @@ public static partial class Program
         StartServices();
         Transform popups = NewPopupService.Instance.transform;
         BoosterDatabase boosters = CreateBoosterDatabase(out IconDatabase icons);
+        LevelMetaDatabase.missionLevelIndexes.Add(9);
 
         var tooltips = new GameObject("ToolTips").AddComponent<ToolTipService>();
         foreach (var tooltipName in new[] { "BoosterLockedToolTip", "MaxSmurfText" })
@@ -120,6 +127,7 @@ public static partial class Program
         minimap.gameObject.SetActive(true);
         Build<RewardedVideoAttachment>("RewardedVideo", null).gameObject.SetActive(true);
         Build<Popup>("CoinStorePopup", popups);
+        new GameObject("Cloud").AddComponent<SmurfsDynamoDB>();
 
         var buy = Build<BuyBoosterPopup>("BuyBoosterPopup", popups);
         SetSerialized(buy, "m_boosterDatabase", boosters);

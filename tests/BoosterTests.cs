@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using CloudStore;
 using QuameVio.BubbleShooter;
 using QuameVio.Popups;
 using QuameVio.Smurfs;
@@ -14,6 +16,7 @@ public class BoosterTests
     public BoosterTests()
     {
         EngineLoop.Reset();
+        CloudTable.Root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     }
 
     private static SmurfLevelInfoPopup Open(string player, string layout = "normal")
@@ -34,7 +37,7 @@ public class BoosterTests
     [Fact]
     public void OwnedBoosterTogglesAndAMissingOneIsBoughtWithCoinsThenSwitchedOn()
     {
-        var popup = Open("{\"highestLevelCompletedIndex\": 9, \"coinTransactions\": {\"NewGame\": 1000}, \"boosterInventory\": {\"items\": {\"SuperFill\": 1}}}");
+        var popup = Open("{\"playerId\": \"p3\", \"highestLevelCompletedIndex\": 9, \"coinTransactions\": {\"NewGame\": 1000}, \"boosterInventory\": {\"items\": {\"SuperFill\": 1}}}");
         Program.PressLevelInfoButton(popup, "superfill");
         Assert.Equal(new[] { BoosterType.SuperFill }, StartBoosters());
         Program.PressLevelInfoButton(popup, "superfill");
@@ -48,6 +51,13 @@ public class BoosterTests
         Assert.Equal(1, player.boosterInventory.GetQuantity(BoosterType.StarShower));
         Assert.Equal(new[] { BoosterType.StarShower }, StartBoosters());
         Assert.True(popup.boosters.starShowerIsOn);
+        LoadPlayerYieldable cloudCopy = null;
+        for (int tries = 0; tries < 100 && cloudCopy?.isSuccessful != true; tries++)
+        {
+            cloudCopy = new LoadPlayerYieldable(SmurfsDynamoDB.Instance, "p3", false);
+            Program.WaitFor(cloudCopy);
+        }
+        Assert.Equal(1000 - 299, cloudCopy.playerData.GetCoins());
         Assert.False(IsOpen("BuyBoosterPopup"));
         Assert.True(IsOpen("PurchaseSuccessPopup"));
         Program.PressLevelInfoButton(popup, "close");
@@ -71,11 +81,17 @@ public class BoosterTests
     public void LayoutsChooseTheirHeaders()
     {
         string Header(SmurfLevelInfoPopup popup) => popup.transform.Find("m_levelHeaderText").GetComponent<Text>().text;
-        Assert.Equal("Level 5", Header(Open("{\"highestLevelCompletedIndex\": 3}")));
+        bool Shown(SmurfLevelInfoPopup popup, string part) => popup.transform.Find(part).gameObject.activeSelf;
+        var normal = Open("{\"highestLevelCompletedIndex\": 3}");
+        Assert.Equal("Level 5", Header(normal));
+        Assert.False(Shown(normal, "m_rainbowChestParent"));
+        var mission = Program.OpenLevelInfo(Program.ReadJsonLevel(Level.Replace("PopBubbles", "BossOnly")), ServiceTests.WriteTemp("{\"highestLevelCompletedIndex\": 8}"), "normal");
+        Assert.True(Shown(mission, "m_rainbowChestParent") && Shown(mission, "m_gargamelImage"));
+        Assert.False(Shown(mission, "m_azraelImage"));
         Assert.Equal("Hefty's Challenge", Header(Open("{}", "infinity")));
         var minimap = Open("{\"activeMinimapEventId\": \"forest\", \"activeMinimapEventProgress\": 4}", "minimap");
         Assert.Equal("1 level left", Header(minimap));
-        Assert.False(minimap.transform.Find("m_mission1Object").gameObject.activeSelf);
+        Assert.False(Shown(minimap, "m_mission1Object"));
     }
 
     [Fact]

@@ -26,9 +26,14 @@ namespace QuameVio.Smurfs
             playerData = File.Exists(path) ? FromJson(File.ReadAllText(path)) : new SmurfsPlayerData();
         }
 
+        /// <summary>Writes the file; a forced save also puts the player in the cloud, which logs a failure.</summary>
         public void Save(bool forceCloudSave)
         {
             File.WriteAllText(filePath, ToJson(playerData));
+            if (forceCloudSave && SmurfsDynamoDB.Instance != null)
+            {
+                SmurfsDynamoDB.Instance.SavePlayer(saved => { }, playerData);
+            }
         }
 
         public static string ToJson(SmurfsPlayerData data)
