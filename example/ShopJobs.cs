@@ -47,7 +47,7 @@ public static partial class Program
                 BuyDecoration(pane, Arg(args, 3, "decoration to buy"));
 
             SmurfsPlayerData player = SmurfsSaveService.Instance.playerData;
-            Console.WriteLine("berries " + player.GetSmurfBerries() + "; stored: " + string.Join(", ", player.decorationInventory.items.Where(i => i.Value > 0).Select(i => i.Key + " " + i.Value)));
+            Console.WriteLine("berries " + player.GetSmurfBerries() + "; stored: " + string.Join(", ", player.unlockedNPCs.GroupBy(id => id).Select(g => g.Key + " " + g.Count())));
         });
         Add("popup", "sendlives <friends.json> [ticks: all | FRIEND_ID | send ...] | lose <hearts> <streakActive> <previous> <current> [minimap] | challenge <playerId> [id=score ...] | dailygift <day> | copydata", args =>
         {

@@ -48,7 +48,7 @@ public class ShopTests
     [Fact]
     public void DecorationsListStoredThenUnlockedThenByNameAndTabsShowLocksAndNewCounts()
     {
-        var pane = OpenDecorations("{\"highestLevelCompletedIndex\": 9, \"smurfberryDecorationsFTUEShown\": true, \"decorationInventory\": {\"items\": {\"Well\": 1}}}");
+        var pane = OpenDecorations("{\"highestLevelCompletedIndex\": 9, \"smurfberryDecorationsFTUEShown\": true, \"unlockedNPCs\": [\"Well\"]}");
         Assert.Equal("villageLocation open selected, forest open badge 1, lake locked", Program.DescribeTabs(pane));
         // Well is stored although no longer sold; Arch opens at level 20; nothing else unsold shows.
         Assert.Equal(new[] { "Well", "Bed", "HeartGateDecor", "Statue", "Arch" }, GridIds(pane));
@@ -79,7 +79,7 @@ public class ShopTests
         Program.RunDecorationsTutorial(pane);
         Assert.Equal("Free", pane.transform.Find("m_decorationDetailView/m_npcPrice").GetComponent<Text>().text);
         var player = SmurfsSaveService.Instance.playerData;
-        Assert.Equal(1, player.decorationInventory.GetQuantity("HeartGateDecor"));
+        Assert.Equal(1, player.unlockedNPCs.Count(id => id == "HeartGateDecor"));
         Assert.Equal(30, player.GetSmurfBerries());
         Assert.False(pane.transform.Find("m_decorationDetailView").gameObject.activeSelf);
         Assert.False(pane.transform.Find("m_ftueScrimObject").gameObject.activeSelf);
@@ -93,13 +93,13 @@ public class ShopTests
         var player = SmurfsSaveService.Instance.playerData;
         Assert.True(ToolTipOpen("NotEnoughCurrencyToolTip"));
         Assert.Equal(30, player.GetSmurfBerries());
-        Assert.Equal(0, player.decorationInventory.GetQuantity("HeartGateDecor"));
+        Assert.Equal(0, player.unlockedNPCs.Count(id => id == "HeartGateDecor"));
 
         Program.BuyDecoration(pane, "Bed");
         Assert.Equal(5, player.GetSmurfBerries());
-        Assert.Equal(1, player.decorationInventory.GetQuantity("Bed"));
+        Assert.Equal(1, player.unlockedNPCs.Count(id => id == "Bed"));
         Assert.Contains("Bed \"Bed\" 25 stored 1", Program.DescribeDecorations(pane));
-        Assert.Contains("\"Bed\": 1", File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerdata.json")));
+        Assert.Contains("Bed", SmurfsSaveService.FromJson(File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerdata.json"))).unlockedNPCs);
         Assert.False(pane.transform.Find("m_decorationDetailView").gameObject.activeSelf);
     }
 

@@ -134,7 +134,7 @@ namespace QuameVio.Smurfs
             var isLocationUnlocked = IsLocationUnlocked(locationId);
             return m_decorations.Where(d => d.locationId == locationId).Select(d =>
             {
-                var quantity = PlayerData.decorationInventory.GetQuantity(d.id);
+                var quantity = PlayerData.unlockedNPCs.Count(id => id == d.id);
                 var isUnlocked = isLocationUnlocked && IsLevelReached(d.requiredLevelNumber);
                 return new DecorationItemData
                 {
@@ -166,7 +166,7 @@ namespace QuameVio.Smurfs
         /// <summary>A stored decoration goes out of the store onto the placemat.</summary>
         public void PlaceDecoration(Vector3 position, string decorationId)
         {
-            PlayerData.decorationInventory.Add(decorationId, -1);
+            PlayerData.unlockedNPCs.Remove(decorationId);
             PlayerData.placematPositions.npcs = (PlayerData.placematPositions.npcs ?? new string[0]).Concat(new[] { decorationId }).ToArray();
             SmurfsSaveService.Instance.Save(false);
         }
@@ -177,7 +177,7 @@ namespace QuameVio.Smurfs
         /// </summary>
         public void BuyDecoration(DecorationItemData itemData, Vector3 position)
         {
-            PlayerData.decorationInventory.Add(itemData.decorationId, 1);
+            PlayerData.unlockedNPCs.Add(itemData.decorationId);
             var quest = PinnedQuestsManager.GetActiveEvent();
             if (itemData.isQuestObject && quest != null && PlayerData.CurrentCollectionLocationId == quest.Value.LocationId)
             {

@@ -152,8 +152,6 @@ namespace QuameVio.Smurfs
         public DateTime activeSeasonalEventPlayerStartTime;
         public List<string> smurfsSeenInventory = new List<string>();
         public List<string> decorationsSeenInventory = new List<string>();
-        /// <summary>Bought decorations waiting to be placed, by decoration id.</summary>
-        public Inventory<string> decorationInventory = new Inventory<string>();
         /// <summary>
         /// Both location lists start with the village location already recorded as seen.
         /// </summary>
