@@ -6,6 +6,7 @@ namespace QuameVio.Smurfs
 
     using Pickle;
     using Popups;
+    using Windowing;
 
     using UnityEngine;
     using UnityEngine.UI;
