@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using QuameVio.BubbleShooter;
@@ -82,20 +83,28 @@ public static partial class Program
         return board;
     }
 
-    /// <summary>Fills the board from a board file, one pooled ColoredBubble a letter; a capital
-    /// letter is a target bubble (type 1) of that colour.</summary>
+    /// <summary>Fills the board from a board file, one row a line and one pooled ColoredBubble a
+    /// letter ('.' or a space is an empty cell); a capital letter is a target bubble (type 1) of
+    /// that colour.</summary>
     public static void LoadBubbles(Board board, string path, ColoredBubble prefab)
     {
-        board.LoadLayout(path, (letter, position) =>
-        {
-            BubbleColorMask color;
-            if (!BubbleLetters.TryGetValue(char.ToLowerInvariant(letter), out color))
-                throw new FormatException("unknown bubble letter '" + letter + "' in " + path);
-            var bubble = PoolManager.GetInstance(prefab.gameObject).GetComponent<ColoredBubble>();
-            bubble.bubbleColorMask = color;
-            bubble.bubbleType = char.IsUpper(letter) ? 1 : 0;
-            return bubble;
-        });
+        var lines = File.ReadAllLines(path).Reverse().SkipWhile(line => line.Trim().Length == 0).Reverse().ToList();
+        board.rows = lines.Count;
+        board.columns = lines.Select(line => line.TrimEnd().Length).DefaultIfEmpty(0).Max();
+        for (int row = 0; row < lines.Count; row++)
+            for (int col = 0; col < lines[row].Length; col++)
+            {
+                char letter = lines[row][col];
+                if (letter == '.' || char.IsWhiteSpace(letter))
+                    continue;
+                BubbleColorMask color;
+                if (!BubbleLetters.TryGetValue(char.ToLowerInvariant(letter), out color))
+                    throw new FormatException("unknown bubble letter '" + letter + "' in " + path);
+                var bubble = PoolManager.GetInstance(prefab.gameObject).GetComponent<ColoredBubble>();
+                bubble.bubbleColorMask = color;
+                bubble.bubbleType = char.IsUpper(letter) ? 1 : 0;
+                board.SetCell(VectorHex.FromColumnRowCoordinates(col, row), bubble);
+            }
     }
 
     private static List<BaseBubble> BubblesOf(Board board)

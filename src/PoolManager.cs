@@ -59,11 +59,4 @@ public static class PoolManager
         if (!pool.Contains(instance))
             pool.Push(instance);
     }
-
-    /// <summary>Number of inactive copies of the prefab waiting for reuse.</summary>
-    public static int PooledCount(GameObject prefab)
-    {
-        Stack<GameObject> pool;
-        return s_pools.TryGetValue(prefab, out pool) ? pool.Count : 0;
-    }
 }

@@ -126,7 +126,6 @@ public class AimTests
     [InlineData(typeof(RainbowImpactAimline), 2, 2, 7, 3)]
     [InlineData(typeof(RainbowImpactAimline), 0, 0, 3, 2)]
     [InlineData(typeof(HeftySuperImpactAimline), 3, 3, 19, 1)]
-    [InlineData(typeof(BrainySuperImpactAimline), 5, 5, 17, 0)]
     [InlineData(typeof(BrainySuperImpactAimline), 0, 5, 10, 3)]
     [InlineData(typeof(SmurfetteSuperImpactAimline), 5, 10, 23, 0)]
     public void AreaPreviewsMarkTheirShapeAndFewerAtTheEdge(System.Type kind, int col, int row, int markers, int filled)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 namespace QuameVio.BubbleShooter
@@ -8,8 +7,6 @@ namespace QuameVio.BubbleShooter
     /// <summary>
     /// A hex grid of columns by rows whose top-left cell sits at the board's position; each
     /// row is rowHeight below the one before, and odd rows are shifted half a cell right.
-    /// A layout text gives one line per row and one character per cell: '.' or a space is an
-    /// empty cell, any other character is a bubble that the given factory makes.
     /// Placing a bubble parents it under the board and raises BubbleAddedEvent; a bubble that
     /// it replaces leaves the board and raises BubbleRemovedEvent.
     /// </summary>
@@ -41,27 +38,6 @@ namespace QuameVio.BubbleShooter
                             colors |= ((BaseBubble)bubble).bubbleColorMask;
                 return colors;
             }
-        }
-
-        public void LoadLayout(string path, Func<char, VectorHex, IBubble> createBubble)
-        {
-            var lines = new List<string>(File.ReadAllLines(path));
-            while (lines.Count > 0 && lines[lines.Count - 1].Trim().Length == 0)
-                lines.RemoveAt(lines.Count - 1);
-            m_cells.Clear();
-            rows = lines.Count;
-            columns = 0;
-            foreach (var line in lines)
-                columns = Math.Max(columns, line.TrimEnd().Length);
-            for (int row = 0; row < rows; row++)
-                for (int col = 0; col < lines[row].Length; col++)
-                {
-                    char c = lines[row][col];
-                    if (c == '.' || char.IsWhiteSpace(c))
-                        continue;
-                    var position = VectorHex.FromColumnRowCoordinates(col, row);
-                    SetCell(position, createBubble(c, position));
-                }
         }
 
         public void SetCell(VectorHex position, IBubble bubble, int layer = 0)
