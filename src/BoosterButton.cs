@@ -71,6 +71,7 @@ public class BoosterButton : MonoBehaviour
             // Once EnforceActive was called and the highlight is on, every change is ignored, so
             // the highlight cannot be turned off.
             if (isBoosterActive && m_enforcedActive) { return; }
+            m_highlightWanted = value;
             GameObject parent = m_boosterActiveHighlight.transform.parent.gameObject;
 
             // When the booster popup opens for the 1st time (since last app launch)
@@ -80,9 +81,9 @@ public class BoosterButton : MonoBehaviour
             // makes the highlight appear only after the popup is fully open/active.
             if (!parent.activeInHierarchy && value == true)
             {
-                // The coroutine runs on CoroutineRunner.Instance, not this component, and lights
-                // the highlight once the parent is active; a false value while the parent is
-                // inactive skips this and applies at once.
+                // The coroutine runs on CoroutineRunner.Instance, not this component, and once the
+                // parent is active applies the value last set, so a later false wins; a false
+                // value while the parent is inactive skips this and applies at once.
                 CoroutineRunner.Instance.StartCoroutine(ActivateHighlightWhenAvailable(parent));
                 return;
             }
@@ -96,9 +97,14 @@ public class BoosterButton : MonoBehaviour
         {
             yield return null;
         }
-        m_boosterActiveHighlight.gameObject.SetActive(true);
+        m_boosterActiveHighlight.gameObject.SetActive(m_highlightWanted);
         yield break;
     }
+
+    /// <summary>
+    /// The value last given to isBoosterActive, which a highlight waiting for its parent applies.
+    /// </summary>
+    bool m_highlightWanted;
 
     /// <summary>
     /// Cleared again in OnEnable, so the pin lasts until the button is next enabled.
@@ -138,8 +144,8 @@ public class BoosterButton : MonoBehaviour
         if (m_quantityText != null)
         {
             m_quantityText.text = m_quantity.ToString();
+            m_quantityText.gameObject.SetActive(!isLocked && m_quantity > 0);
         }
-        m_quantityText.gameObject.SetActive(!isLocked && m_quantity > 0);
     }
 
     void OnEnable()

@@ -41,14 +41,15 @@ public class ClumsySuperImpactAimline : BaseImpactAimline {
         Vector2 end = impactWorldPoint;
         List<GameObject> affectedBubbles = BounceSuperBubble.GetListOfAffectedObjects(origin, end, normalized,
             bubbleLauncher.board, m_results);
-        if (affectedBubbles != null && affectedBubbles.Count > 0) {
-            BounceSuperBubble bounceSuperBubble = bubbleLauncher.bubbleQueue.activeBubble as BounceSuperBubble;
-            if (bounceSuperBubble != null) {
-                // Only a BounceSuperBubble receives the list; other bubble types are left alone
-                // and still get the markers.
-                bounceSuperBubble.BubblesToPop = affectedBubbles;
-            }
+        BounceSuperBubble bounceSuperBubble = bubbleLauncher.bubbleQueue.activeBubble as BounceSuperBubble;
+        if (bounceSuperBubble != null) {
+            // Only a BounceSuperBubble receives the list, an empty one too, so an aim that hits
+            // nothing clears the last aim's pops; other bubble types are left alone and still get
+            // the markers.
+            bounceSuperBubble.BubblesToPop = affectedBubbles;
+        }
 
+        if (affectedBubbles != null && affectedBubbles.Count > 0) {
             for (int i = 0; i < affectedBubbles.Count; i++) {
                 // Affected objects without an IBubble component get no marker.
                 IBubble bubble = affectedBubbles[i].GetComponent<IBubble>();

@@ -68,6 +68,8 @@ public class CoinFloatHud : MonoBehaviour
     /// </summary>
     private List<CoinFloatTransaction> m_floatTransactionList;
 
+    private long m_lastFloatId;
+
     void Awake()
     {
         m_floatTransactionList = new List<CoinFloatTransaction>();
@@ -80,18 +82,18 @@ public class CoinFloatHud : MonoBehaviour
         // m_maxFloaterCount.
         var floaterCount = (int)Mathf.Min(Mathf.CeilToInt(coinDelta / m_coinDivisor), m_maxFloaterCount);
 
-        // The current tick count serves as the batch id, which each floater carries back to
-        // HandleFloatDone.
+        // A running count serves as the batch id, so two batches started together still differ;
+        // each floater carries it back to HandleFloatDone.
         CoinFloatTransaction coinFloatTransaction = new CoinFloatTransaction()
         {
-            FloatId = System.DateTime.Now.Ticks,
+            FloatId = ++m_lastFloatId,
             coinValue = coinValue
         };
 
         m_floatTransactionList.Add(coinFloatTransaction);
 
         var coinDisplacement = sourceTransform.TransformPoint(Vector3.down * m_currencyCountDisplacement);
-        SpawnCurrencyCountTooltip(coinDelta, sourceTransform.position + coinDisplacement + worldPos);
+        SpawnCurrencyCountTooltip(coinDelta, coinDisplacement + worldPos);
 
         // Burst points are computed once for the whole batch, so each floater gets its own evenly
         // spaced slot on the ring.

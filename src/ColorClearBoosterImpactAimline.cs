@@ -38,9 +38,11 @@ public class ColorClearBoosterImpactAimline : BaseImpactAimline {
         if (m_colorClearBoosterManager != null) {
             IBubble centerBubble = bubbleLauncher.board.GetCell(impactBoardLocation);
             // With no bubble at the landing cell, the calculation is skipped and the list left by
-            // the previous calculation is drawn as it is.
+            // the previous calculation is emptied, so none of its bubbles are marked.
             if (centerBubble != null) {
                 m_colorClearBoosterManager.CalculateBubblesToPop(centerBubble, bubbleLauncher.board);
+            } else {
+                m_colorClearBoosterManager.bubblesToPop.Clear();
             }
 
             if (m_colorClearBoosterManager.bubblesToPop.Count > 0) {

@@ -329,9 +329,9 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
         
         var bubbles = new List<Offset<QuameVio.BubbleShooter.FlatBuffers.BubbleData>>();
 
-        // Iterates from the last bubble, so the offsets list holds entries in reverse index order
-        // before it is handed to CreateBubblesVector.
-        for (var i = wheelLevelBubbles.Count-1; i >= 0; i--)
+        // Iterates from the first bubble: CreateBubblesVector keeps the array's order, so the
+        // bubbles read back in the order they were given.
+        for (var i = 0; i < wheelLevelBubbles.Count; i++)
         {
             var wheelBub = wheelLevelBubbles[i];
             short fbBubType = 0;

@@ -398,8 +398,8 @@ public class FlatLevelData : ILevelData, ILevelDataEvents
             {
                 stringId = "RainbowChest";
                 x[stringId] = 1;
-                // Only one rainbow chest per level
-                break;
+                // Only one rainbow chest per level; the bubbles after it are still counted.
+                continue;
             }
 
             if (string.IsNullOrEmpty(stringId))

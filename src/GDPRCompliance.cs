@@ -88,10 +88,8 @@ public static class GDPRCompliance   {
             return;
         }
 
-        if (m_minorAgeEUCountries.ContainsKey(m_userCountry)) {
-            // This is the only place IsInEU is set, and it is only ever set to true.
-            IsInEU = true;
-        }
+        // This is the only place IsInEU is set; a country outside the table clears it again.
+        IsInEU = m_minorAgeEUCountries.ContainsKey(m_userCountry);
     }
 
     public static void SetAge(int age) {

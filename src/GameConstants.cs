@@ -676,11 +676,11 @@ public class GameConstants : MonoBehaviour
 			}
 
 			// Fills VersionedMaxLevelNumber from the remote version table. The assignment after it
-			// runs unconditionally, writing the USE_ANDROID attribute, with 0 as fallback, over
-			// whatever the int name loop stored for that key.
+			// runs unconditionally, writing the USE_ANDROID attribute over what the int name loop
+			// stored for that key, which it keeps when the attribute is missing.
 			LoadMaxLevels (rsmg);
             // Update Zendesk setting
-            ints["USE_ZENDESK_CLIENT"] = rsmg.GetResourceAttribute<int>("USE_ZENDESK_CLIENT", "USE_ANDROID", 0);
+            ints["USE_ZENDESK_CLIENT"] = rsmg.GetResourceAttribute<int>("USE_ZENDESK_CLIENT", "USE_ANDROID", GetInt("USE_ZENDESK_CLIENT"));
 
             // Ad rules are rebuilt only when both resources exist; otherwise Advertising keeps its
             // previous rules. Convert.ToBoolean accepts only true or false, in any letter case, so

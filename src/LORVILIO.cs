@@ -86,6 +86,11 @@ public class LORVILIO : MonoBehaviour {
 			Destroy(gameObject);
 			yield break;
 		}
+		if (g.errorCode > 0 ) {
+			Debug.Log("2 : " + request.text);
+			Destroy(gameObject);
+			yield break;
+		}
 
 		request = new WWW(string.Format(GIGYA_URL, "finalizeRegistration", "&regToken="+g.regToken));
 		yield return request;

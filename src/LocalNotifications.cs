@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Agasper.Notification;
 using Sony;
@@ -204,7 +205,7 @@ public class LocalNotifications : MonoBehaviour {
 
         if (PlayerPrefs.HasKey("4hrPushTime"))
         {
-            DateTime.TryParse(PlayerPrefs.GetString("4hrPushTime"), out pushTime);
+            DateTime.TryParse(PlayerPrefs.GetString("4hrPushTime"), CultureInfo.InvariantCulture, DateTimeStyles.None, out pushTime);
 
             if (DateTime.UtcNow > pushTime)
             {
@@ -219,7 +220,7 @@ public class LocalNotifications : MonoBehaviour {
 
         ScheduleNotification(delay, Ids.Retention4hr, message);
 
-        PlayerPrefs.SetString("4hrPushTime", pushTime.ToString());
+        PlayerPrefs.SetString("4hrPushTime", pushTime.ToString(CultureInfo.InvariantCulture));
         PlayerPrefs.Save();
     }
 

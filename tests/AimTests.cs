@@ -70,6 +70,18 @@ public class AimTests
         Assert.Equal(5, dots.Length);
         Assert.Equal(Color.blue, dots[0].spriteRenderer.material.color);
         Assert.Equal(0.3f, dots[0].transform.position.y, 3);
+
+        // A moved end point, with as many points as before, moves the dots too.
+        aimLine.SetWorldSpacePoints(new[] { Vector2.zero, new Vector2(1f, 2f) });
+        EngineLoop.Step(0.1f);
+        Assert.Contains(Object.FindObjectsOfType<AimLineCircle>(), d => d.transform.position.x > 0.1f);
+        // A path shorter than every dot drops them all without an error and fills again.
+        var logged = new System.Collections.Generic.List<LogType>();
+        Debug.logMessageReceived += (text, type) => logged.Add(type);
+        aimLine.SetWorldSpacePoints(new[] { Vector2.zero, new Vector2(0f, 0.1f) });
+        EngineLoop.Run(2, 0.1f);
+        Assert.DoesNotContain(LogType.Exception, logged);
+        Assert.Single(Object.FindObjectsOfType<AimLineCircle>(), d => d != circlePrefab.GetComponent<AimLineCircle>());
     }
 
     [Fact]
@@ -151,6 +163,12 @@ public class AimTests
         preview.DrawImpactAimline(launcher, new[] { impact + Vector2.down * 3f, impact }, impact, cell);
         Assert.Equal(new[] { "blue", "red" }, bounce.BubblesToPop.Select(b => b.GetComponent<ColoredBubble>().bubbleColorMask.ToString()).OrderBy(c => c));
         Assert.Equal(new[] { "impactEmptyArtwork(Clone)", "impactFilledArtwork(Clone)", "impactFilledArtwork(Clone)" }, Markers(preview));
+
+        // An aim whose path crosses no bubble leaves the bounce bubble nothing to pop.
+        cell = VectorHex.FromColumnRowCoordinates(2, 1);
+        impact = launcher.board.GetWorldPosition(cell);
+        preview.DrawImpactAimline(launcher, new[] { impact + Vector2.down * 3f, impact }, impact, cell);
+        Assert.Empty(bounce.BubblesToPop);
     }
 
     [Fact]

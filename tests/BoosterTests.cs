@@ -63,6 +63,11 @@ public class BoosterTests
         Program.PressLevelInfoButton(popup, "close");
         Assert.False(IsOpen("PurchaseSuccessPopup"));
         Assert.True(popup.boosters.starShowerIsOn);
+
+        // Bound again for another level, the HUD shows no booster on, as none starts.
+        new BoosterHelper().BindTo(popup, NewPopupService.Instance, Program.CreateBoosterDatabase(out IconDatabase icons), icons);
+        Assert.Empty(StartBoosters());
+        Assert.False(popup.boosters.starShowerIsOn);
     }
 
     [Fact]
@@ -75,6 +80,11 @@ public class BoosterTests
         Assert.True(IsOpen("BuyBoosterPopup"));
         Assert.Equal(298, SmurfsSaveService.Instance.playerData.GetCoins());
         Assert.Empty(StartBoosters());
+
+        // Cancel closes the buy popup in a scene without the rewarded video offer too.
+        Object.Destroy(Object.FindObjectOfType<RewardedVideoAttachment>().gameObject);
+        Program.PressLevelInfoButton(popup, "cancel");
+        Assert.False(IsOpen("BuyBoosterPopup"));
     }
 
     [Fact]

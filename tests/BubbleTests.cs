@@ -42,6 +42,14 @@ public class BubbleTests
             events.Skip(6));
         Assert.True(bubbles[2].isDropped);
         Assert.Null(bubbles[2].GetComponent<Rigidbody2D>());
+
+        // A bubble pooled while it falls comes back on its own layer and without the drop's body.
+        bubbles[1].Drop();
+        EngineLoop.Step();
+        PoolManager.PoolObject(bubbles[1]);
+        var reused = PoolManager.GetInstance(m_prefab.gameObject);
+        Assert.Same(bubbles[1].gameObject, reused);
+        Assert.Equal((0, null), (reused.layer, reused.GetComponent<Rigidbody2D>()));
     }
 
     [Fact]

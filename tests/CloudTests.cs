@@ -31,14 +31,15 @@ public class CloudTests
         Assert.Equal(5, answers.Count);
         Assert.Contains("Already Gigya registered.", logged);
 
+        // A refused register ends the registration: no finalize follows.
         Program.RunSignIn("", "Ann", "Lee", "p1");
         Assert.Contains("\"errorCode\":400002", answers[6]);
-        Assert.Contains("\"errorCode\":400006", answers[7]);
+        Assert.Equal(7, answers.Count);
 
         Application.internetReachability = NetworkReachability.NotReachable;
         Program.RunSignIn("bo@example.com", "Bo", "Lee", "p2");
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Assert.Equal(8, answers.Count);
+        Assert.Equal(7, answers.Count);
         Assert.Contains("Gigya not reachable.", logged);
     }
 

@@ -133,7 +133,7 @@ public class LevelDataTests
             level.bubbles.Add(new BubbleTypeBubbleDataPair { bubbleType = 2, bubbleData = new Dictionary<string, object> { { "item", item } } });
         level.bubbles.Add(new BubbleTypeBubbleDataPair { bubbleType = 33, bubbleData = new Dictionary<string, object>() });
         level.bubbles.Add(new BubbleTypeBubbleDataPair { bubbleType = 2, bubbleData = new Dictionary<string, object> { { "item", "Acorn" } } });
-        Assert.Equal(new[] { "Acorn x2", "Berry x1", "RainbowChest x1" },
+        Assert.Equal(new[] { "Acorn x3", "Berry x1", "RainbowChest x1" },
             FlatLevelData.GetLevelCollectObjectives(level).Select(o => o.stringId + " x" + o.totalQuantity));
     }
 }

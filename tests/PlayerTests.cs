@@ -56,6 +56,11 @@ public class PlayerTests
         cleared.ConvertCoinsToSmurfberries();
         Assert.Equal(20, cleared.GetCoins());
         Assert.Equal(0, cleared.GetSmurfBerries());
+
+        // More coins never give fewer berries than 400000 coins do.
+        var rich = Load("{\"coinTransactions\": {\"won\": 500000}}");
+        rich.ConvertCoinsToSmurfberries();
+        Assert.Equal(100000, rich.GetSmurfBerries());
     }
 
     [Fact]

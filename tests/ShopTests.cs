@@ -69,6 +69,21 @@ public class ShopTests
     }
 
     [Fact]
+    public void ARefreshedPaneRunsOneHandlerPerClick()
+    {
+        var pane = OpenDecorations("{\"highestLevelCompletedIndex\": 9, \"smurfberryDecorationsFTUEShown\": true}");
+        SmurfsSaveService.Instance.playerData.highestLevelCompletedIndex = 40;
+        pane.ViewModel = pane.ViewModel;
+        EngineLoop.Run(5);
+
+        pane.transform.Find("m_nextSubTabButton").GetComponent<Button>().onClick.Invoke();
+        Assert.StartsWith("villageLocation open, forest open selected, lake open", Program.DescribeTabs(pane));
+        // The lake, locked when the pane first opened, no longer answers with its lock tooltip.
+        Program.ClickDecorationTab(pane, "lake");
+        Assert.False(ToolTipOpen("DecorationTabLockedText"));
+    }
+
+    [Fact]
     public void UntilTheTutorialIsShownThePaneOpensOnTheVillageAndGivesTheGateFree()
     {
         var pane = OpenDecorations("{\"highestLevelCompletedIndex\": 9, \"CurrentCollectionLocationId\": \"forest\", \"smurfBerryTransactions\": {\"r\": 30}}");
@@ -210,7 +225,12 @@ public class ShopTests
         Assert.Equal(Enumerable.Repeat(5f, 10), landed);
         Assert.Equal(new[] { 900 }, updates);
 
-        hud.StartFloat(25, 925, new GameObject("Source").transform, Vector3.zero, destination);
+        // The "+N" tooltip starts just below a source away from the origin, rising from there.
+        var source = new GameObject("Source").transform;
+        source.position = new Vector3(2f, 3f, 0f);
+        hud.StartFloat(25, 925, source, Vector3.zero, destination);
+        var tooltipAt = hud.GetComponentInChildren<CurrencyCountTooltip>().transform.position;
+        Assert.Equal((2f, 2.5f), (tooltipAt.x, (float)System.Math.Round(tooltipAt.y, 1)));
         Assert.Equal(3, hud.GetComponentsInChildren<CoinFloater>().Length);
         EngineLoop.RunFor(2f);
         Assert.Equal(new[] { 900, 925 }, updates);

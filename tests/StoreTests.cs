@@ -11,13 +11,14 @@ using Xunit;
 public class StoreTests
 {
     private const string Pack = "com.example.bubblestore.coinpack1";
+    private const string Pack2 = "com.example.bubblestore.coinpack2";
     private static BasePurchaseServiceInitializer s_runner;
 
     public StoreTests()
     {
         // The purchase service is one instance for the process: the store opens once.
         if (s_runner == null)
-            s_runner = Program.OpenStore(new[] { Pack + "=0.99" });
+            s_runner = Program.OpenStore(new[] { Pack + "=0.99", Pack2 + "=1.99" });
         LocalStore.PaysPurchases = false;
     }
 
@@ -49,6 +50,30 @@ public class StoreTests
         var (success, fulfill) = Buy(Pack);
         Assert.True(success);
         // Until the game fulfils, no other purchase may start.
+        Assert.False(Buy(Pack).success);
+        fulfill();
+        (success, fulfill) = Buy(Pack);
+        Assert.True(success);
+        fulfill();
+    }
+
+    [Fact]
+    public void FailedReceiptCheckFreesTheStoreAndAnInterruptedProductLeavesTheRunningPurchase()
+    {
+        LocalStore.PaysPurchases = true;
+        string host = new Uri(Keys.LAMBDA_INVOC_URL).Host;
+        new ReceiptCheckServer(host, "other secret");
+        Assert.False(Buy(Pack).success);
+        new ReceiptCheckServer(host, Keys.LAMBDA_SEC_SIG);
+        var (success, fulfill) = Buy(Pack);
+        Assert.True(success);
+
+        // The store delivers another product while that purchase waits for the game.
+        var store = (IStoreController)typeof(PurchaseService).GetField("StoreController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(PurchaseService.Instance);
+        store.InitiatePurchase(Pack2);
+        for (int frame = 0; frame < 10 && PurchaseService.Instance.GetUnfulfilledProducts().Count == 0; frame++)
+            EngineLoop.Step();
+        PurchaseService.Instance.FulfillUnfulfilled(Assert.Single(PurchaseService.Instance.GetUnfulfilledProducts()));
         Assert.False(Buy(Pack).success);
         fulfill();
         (success, fulfill) = Buy(Pack);
@@ -90,6 +115,12 @@ public class StoreTests
         Assert.Equal(2, finished);
         Assert.False(Advertising.IsPlacementReady(AdLocation.OUTOFHEARTS));
         Assert.False(Advertising.IsPlacementReady(AdLocation.SECONDCHANCE));
+
+        // A skipped video counts no view but gives the music back.
+        AudioManager.instance.SetBackgroundMusicVolume(0.7f);
+        UnityEngine.Object.FindObjectOfType<AdService>().viewerWatchesToEnd = false;
+        Advertising.PlayRewardedVideo(AdLocation.OUTOFHEARTS, "hearts", watched => finished++);
+        Assert.Equal((3, 2, 0.7f), (finished, SmurfsSaveService.Instance.playerData.rvViewsToday, AudioManager.instance.bgmVolume));
     }
 
     [Fact]

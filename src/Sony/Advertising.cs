@@ -209,9 +209,10 @@ namespace Sony
 
 		private void OnRewardedVideoFinished(bool didWatch)
 		{
+			// Music comes back whether the video was watched or skipped.
+			instance.RestoreBGM();
 			if (didWatch)
 			{
-				instance.RestoreBGM();
 				if (this.currentPlacement != AdLocation.COLLECTIONCOINS)
 				{
 					PlayerData.rvViewsToday++;

@@ -385,10 +385,16 @@ namespace QuameVio.BubbleShooter
         #region Life Cycle
 
         /// <summary>
+        /// The object's layer before any drop moves it to the drop layer; OnSpawn puts it back.
+        /// </summary>
+        private int m_spawnLayer;
+
+        /// <summary>
         /// Calling OnSpawn here gives a freshly created instance the same reset state and a new id.
         /// </summary>
         private void Awake()
         {
+            m_spawnLayer = gameObject.layer;
             OnSpawn();
         }
 
@@ -910,7 +916,7 @@ namespace QuameVio.BubbleShooter
 
         /// <summary>
         /// Resets every per-use flag, so a pooled bubble behaves like a new one: unplaced,
-        /// unlocked, not scheduled, popped or dropped, with a collider on and a new id.
+        /// unlocked, not scheduled, popped or dropped, with a collider on, its own layer and a new id.
         /// </summary>
         public virtual void OnSpawn()
         {
@@ -930,6 +936,7 @@ namespace QuameVio.BubbleShooter
             }
 
             id = lastId++;
+            gameObject.layer = m_spawnLayer;
             transform.localRotation = Quaternion.identity;
             transform.localPosition = Vector3.one;
 
@@ -940,8 +947,8 @@ namespace QuameVio.BubbleShooter
         }
 
         /// <summary>
-        /// Drops the pop and drop subscribers and returns the art to the pool before the bubble is
-        /// reused.
+        /// Drops the pop and drop subscribers, returns the art to the pool and removes a falling
+        /// drop's body before the bubble is reused.
         /// </summary>
         public virtual void OnDespawn()
         {
@@ -954,6 +961,14 @@ namespace QuameVio.BubbleShooter
             DropEndEvent = null;
 
             SetArt(null, artPlacement);
+
+            // A drop cut short by the despawn leaves its body behind, which would make the reused
+            // bubble fall.
+            Rigidbody2D dropBody = GetComponent<Rigidbody2D>();
+            if (dropBody != null)
+            {
+                Destroy(dropBody);
+            }
 
             if (OverridePopEffectPrefab != null)
             {

@@ -98,10 +98,10 @@ namespace QuameVio.BubbleShooter
 			{
 				// The gap between launches is at most 0.1 s, and the launch window is at most 0.1
 				// s per bubble. With 30 bubbles and a 1.5 s window, the gap is 0.05 s. With 5
-				// bubbles, the gap is 0.1 s and the window 0.5 s. The window is written back to
-				// the field, so the next run starts from the smaller value.
+				// bubbles, the gap is 0.1 s and the window 0.5 s. The window is kept for this run
+				// only, so the next run starts from the field's value again.
 				var interval = Mathf.Min( 0.1f, maxTimeLaunching / bubbleCount );
-				maxTimeLaunching = Mathf.Min( 0.1f * bubbleCount, maxTimeLaunching );
+				var launchWindow = Mathf.Min( 0.1f * bubbleCount, maxTimeLaunching );
 
 				var audioId = 0;
 				var audioPlaying = bubbleFireSfx && AudioManager.instance.PlaySoundEffect( bubbleFireSfx, out audioId );
@@ -153,7 +153,7 @@ namespace QuameVio.BubbleShooter
 					// The end event can fire here while bubbles are still being launched, once the
 					// summed timer time reaches the window. Resetting isPlaying keeps it from
 					// firing a second time below.
-					if( isPlaying && time >= maxTimeLaunching )
+					if( isPlaying && time >= launchWindow )
 					{
 						isPlaying = false;
 						if( BubbleFireworkEndEvent != null )

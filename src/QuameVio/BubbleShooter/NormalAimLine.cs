@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -84,8 +85,7 @@ namespace QuameVio.BubbleShooter
 			}
 			// Fewer than two points means there is no path: the cache is cleared once, and further
 			// nulls are ignored. An array of a new length always rebuilds the cache. An array of
-			// the same length rebuilds it only when the first point's x or the second point's y
-			// differs from the stored value.
+			// the same length rebuilds it only when one of its points differs from the stored one.
 			set
 			{
 				if( value == null || value.Length < 2 )
@@ -105,7 +105,7 @@ namespace QuameVio.BubbleShooter
 					return;
 				}
 
-				if( Mathf.Abs( m_points[0].x - value[0].x ) > float.Epsilon || Mathf.Abs( m_points[1].y - value[1].y ) > float.Epsilon )
+				if( !m_points.SequenceEqual( value ) )
 				{
 					m_points = value;
 					UpdateCaches();
@@ -354,13 +354,13 @@ namespace QuameVio.BubbleShooter
 				return;
 			}
 
-			// When the path grows, new dots start at the last dot's distance and step by the
-			// spacing up to the new length.
+			// When the path grows, new dots start one spacing past the last dot's distance and step
+			// by the spacing up to the new length.
 			if( lastCircle.distanceFromOrigin + distanceBetweenCircles <= length )
 			{
 				var distanceInterval = lastCircle.distanceFromOrigin;
 				var numberOfNewCircles = (int)( ( length - lastCircle.distanceFromOrigin ) / distanceBetweenCircles ) + 1;
-				for( int i = 0; i < numberOfNewCircles; i++ )
+				for( int i = 1; i < numberOfNewCircles; i++ )
 				{
 					var newCircle = GetCircle();
 					newCircle.distanceFromOrigin = distanceInterval + distanceBetweenCircles * i;
@@ -384,6 +384,12 @@ namespace QuameVio.BubbleShooter
 				{
 					break;
 				}
+			}
+
+			// A path shorter than every dot leaves none; the next frame fills it from the start.
+			if( firstCircle == null )
+			{
+				return;
 			}
 
 			// Refills the start as dots drift forward. For example, with the first dot at 0.62 and

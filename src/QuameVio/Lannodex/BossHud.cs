@@ -71,13 +71,14 @@ namespace QuameVio.Lannodex
 
         /// <summary>
         /// The new life is written unchanged to every meter's fillAmount, on the same scale SetUp
-        /// uses, where 1 means full.
+        /// uses, where 1 means full; empty meter slots are skipped, as in SetUp.
         /// </summary>
         public void HandleBossLifeChanged (float newBossLife)
         {
             for (var i = 0; i < m_bossLifeMeters.Length; i++)
             {
-                m_bossLifeMeters[i].fillAmount = newBossLife;
+                if (m_bossLifeMeters[i] != null)
+                    m_bossLifeMeters[i].fillAmount = newBossLife;
             }
         }
 
@@ -85,7 +86,8 @@ namespace QuameVio.Lannodex
         {
             for (var i = 0; i < m_bossLifeMeters.Length; i++)
             {
-                m_bossLifeMeters[i].Finish();
+                if (m_bossLifeMeters[i] != null)
+                    m_bossLifeMeters[i].Finish();
             }
             m_bossImage.enabled = false;
             gameObject.SetActive (false);
@@ -95,7 +97,8 @@ namespace QuameVio.Lannodex
         {
             for (var i = 0; i < m_bossLifeMeters.Length; i++)
             {
-                m_bossLifeMeters[i].Begin();
+                if (m_bossLifeMeters[i] != null)
+                    m_bossLifeMeters[i].Begin();
             }
             m_bossImage.enabled = true;
         }

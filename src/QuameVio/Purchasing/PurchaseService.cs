@@ -394,10 +394,14 @@ namespace QuameVio.Purchasing
     /// <summary>
     /// Returns a closure that runs only when the game invokes it. It logs the step, drops the
     /// product from UnfulfilledConsumables, confirms the pending purchase with the store, raises
-    /// ProductFulfilled, and clears the saved attempt id and SkuInProgress.
+    /// ProductFulfilled, and, for the purchase in progress, clears the saved attempt id and
+    /// SkuInProgress.
     /// </summary>
     Action CreateFulfillmentAction(Product p, string purchaseAttemptId)
     {
+      // Only the purchase in progress owns SkuInProgress and the saved attempt id; an interrupted
+      // product (created without an attempt id) leaves them to that purchase.
+      bool ownsPurchaseInProgress = purchaseAttemptId != null;
       Action result = delegate
       {
         // The check uses SkuInProgress at the time the action runs, not when it was created. An
@@ -443,9 +447,12 @@ namespace QuameVio.Purchasing
 
         Sony.Analytics.IAP_STEP(purchaseAttemptId, p.definition.id, IapStep.FulfillmentReportedToUnityIap);
       
-        SecurePlayerPrefs.DeleteKey(PlayerPrefsPurchaseAttemptIdKey);
-        // Clearing this lets PurchaseProductRoutine accept the next purchase request.
-        SkuInProgress = null;
+        if (ownsPurchaseInProgress)
+        {
+          SecurePlayerPrefs.DeleteKey(PlayerPrefsPurchaseAttemptIdKey);
+          // Clearing this lets PurchaseProductRoutine accept the next purchase request.
+          SkuInProgress = null;
+        }
       };
 
       return result;
@@ -513,14 +520,14 @@ namespace QuameVio.Purchasing
       }
 
       // CancelRequest is sent only when the validator never answered; an answered rejection needs
-      // no cancel.
+      // no cancel and is reported as failed validation, not as a timeout.
       if (!validationFinished || !success)
       {
         if (!validationFinished)
         {
           ReceiptValidator.CancelRequest();
         }
-        validationCallback(false, p, IapError.TimeOut);
+        validationCallback(false, p, validationFinished ? IapError.FailedValidation : IapError.TimeOut);
         yield break;
       }
 
@@ -974,11 +981,14 @@ namespace QuameVio.Purchasing
       if (!PurchaseEnabled())
       {
         LogIt.Error(this, "Purchasing not enabled.");
+        resultCallback(sku, null, false, null);
         Sony.Analytics.IAP_FAILED(purchaseAttemptId, sku, IapStep.SendingToUnityIap, IapError.PurchasingUnavailable);
+        SecurePlayerPrefs.DeleteKey(PlayerPrefsPurchaseAttemptIdKey);
+        yield break;
       }
 
       // Only one purchase may run at a time; the in-progress SKU is cleared by the fulfillment
-      // action or by the store-failure exit below.
+      // action or by the failure exits below.
       if (!String.IsNullOrEmpty(SkuInProgress))
       {
         LogIt.Error(this, "Already attempting to purchase. Cannot start another purchase.");
@@ -1075,6 +1085,7 @@ namespace QuameVio.Purchasing
         {
           LogIt.Error(this, "Received skuMismatch " + skuMismatchException + ": " + skuMismatchException.Message);
         }
+        SkuInProgress = null;
         SecurePlayerPrefs.DeleteKey(PlayerPrefsPurchaseAttemptIdKey);
         yield break;
       }
@@ -1100,6 +1111,7 @@ namespace QuameVio.Purchasing
           validationFailureReason = validationError.Value;
         }
         Sony.Analytics.IAP_FAILED(purchaseAttemptId, sku, IapStep.TellGameToFulfill, validationFailureReason);
+        SkuInProgress = null;
         SecurePlayerPrefs.DeleteKey(PlayerPrefsPurchaseAttemptIdKey);
         string validatedSku = validatedProduct != null && validatedProduct.definition != null ? validatedProduct.definition.id : "null";
         LogIt.Error(this, "failed validation callback. validationWasSuccessful: " + validationWasSuccessful + ", validatedProduct.definition.id: " + validatedSku);

@@ -107,6 +107,7 @@ namespace QuameVio.Smurfs
             ClearPrelevelBoosters();
             boosterHud.superFillIsOn = startWithSuperFill;
             boosterHud.moreBubblesIsOn = startWithMoreBubbles;
+            boosterHud.starShowerIsOn = startWithStarShower;
 
             //Only making specific boosters available for now.
             LogIt.Warn("No inventory for boosters yet! Making only implemented ones available.");
@@ -392,12 +393,16 @@ namespace QuameVio.Smurfs
                 LogIt.Error("BoosterHelper", "Cannot close a null booster popup.");
                 return;
             }
-            // Unhooks both buy handlers and the video handler and detaches the video attachment
-            // before closing, so a later popup does not reach stale handlers.
+            // Unhooks both buy handlers and the video handler and detaches the video attachment,
+            // when the scene has one, before closing, so a later popup does not reach stale
+            // handlers.
             m_currentBuyBoosterPopup.CancelEvent -= HandleCancelBuyBooster;
             m_currentBuyBoosterPopup.ConfirmEvent -= HandleConfirmBuyBooster;
-            rewardedVideoAttachment.onVideoFinished -= HandleRewardedVideoWatched;
-            rewardedVideoAttachment.Detach();
+            if (rewardedVideoAttachment != null)
+            {
+                rewardedVideoAttachment.onVideoFinished -= HandleRewardedVideoWatched;
+                rewardedVideoAttachment.Detach();
+            }
             popupService.ClosePopup(m_currentBuyBoosterPopup);
         }
 

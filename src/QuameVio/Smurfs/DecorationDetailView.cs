@@ -96,9 +96,11 @@ namespace QuameVio.Smurfs
 
         private void DestroyExistingDecoration()
         {
-            if (m_npcPlacement.childCount > 0)
+            // Every child goes, since a destroy only takes effect at the end of the frame and
+            // several refreshes in one frame each add a decoration.
+            for (var i = m_npcPlacement.childCount - 1; i >= 0; i--)
             {
-                var decorationObj = m_npcPlacement.GetChild(0);
+                var decorationObj = m_npcPlacement.GetChild(i);
 
                 if (decorationObj != null)
                 {

@@ -334,21 +334,26 @@ namespace QuameVio.Smurfs
             m_nextSubTabButton.interactable = true;
             m_previousSubTabButton.interactable = true;
 
+            // Removing before adding keeps one handler each when a refresh comes before HidePane.
             if (m_infoButton)
             {
+                m_infoButton.onClick.RemoveListener(ViewModel.InfoButtonClicked);
                 m_infoButton.onClick.AddListener(ViewModel.InfoButtonClicked);
             }
 
             if (m_previousSubTabButton)
             {
+                m_previousSubTabButton.onClick.RemoveListener(HandlePreviousSubTabButtonClick);
                 m_previousSubTabButton.onClick.AddListener(HandlePreviousSubTabButtonClick);
             }
 
             if (m_nextSubTabButton)
             {
+                m_nextSubTabButton.onClick.RemoveListener(HandleNextSubTabButtonClick);
                 m_nextSubTabButton.onClick.AddListener(HandleNextSubTabButtonClick);
             }
 
+            m_decorationDetailView.CancelEvent -= OnDecorationDetailViewCancelClicked;
             m_decorationDetailView.CancelEvent += OnDecorationDetailViewCancelClicked;
 
             m_decorationsPaneCG.alpha = 1;
@@ -382,6 +387,9 @@ namespace QuameVio.Smurfs
                 // Copied into a per-iteration local because a for loop's index is one shared
                 // variable; without the copy, every lambda would see the index's final value.
                 var tabIndex = i;
+                // The tab's handler from an earlier refresh goes first, so a click runs only this
+                // refresh's one.
+                tempLocationDecorationUiObject.tabButton.onClick.RemoveAllListeners();
                 if (isUnlocked)
 				{
 					tempLocationDecorationUiObject.lockAnimator.SetBool("isLocked", false);

@@ -321,7 +321,7 @@ namespace QuameVio.Smurfs
                 DateTime yesterdayLocal = nowLocal - new TimeSpan(1, 0, 0, 0);
                 // If the last award fell on yesterday's date the streak continues, e.g. streak 3
                 // gives day 4; any older award restarts at day 1.
-                if (dailyGiftLastTimeAwarded.Date == yesterdayLocal.Date)
+                if (lastTimeLocal.Date == yesterdayLocal.Date)
                 {
                     return dailyGiftStreak + 1;
                 }
@@ -475,7 +475,8 @@ namespace QuameVio.Smurfs
             }
             else
             {
-                return 25000;
+                // Above 400000 coins the berries stay at what 400000 coins give.
+                return 100000;
             }
         }
 
