@@ -47,21 +47,8 @@ public class StoreTests
     public void PaidPurchaseIsValidatedAndConfirmedOnlyWhenFulfilled()
     {
         LocalStore.PaysPurchases = true;
-        var (success, fulfill) = Buy(Pack);
-        Assert.True(success);
-        // Until the game fulfils, no other purchase may start.
-        Assert.False(Buy(Pack).success);
-        fulfill();
-        (success, fulfill) = Buy(Pack);
-        Assert.True(success);
-        fulfill();
-    }
-
-    [Fact]
-    public void FailedReceiptCheckFreesTheStoreAndAnInterruptedProductLeavesTheRunningPurchase()
-    {
-        LocalStore.PaysPurchases = true;
         string host = new Uri(Keys.LAMBDA_INVOC_URL).Host;
+        // A failed receipt check frees the store for the next purchase.
         new ReceiptCheckServer(host, "other secret");
         Assert.False(Buy(Pack).success);
         new ReceiptCheckServer(host, Keys.LAMBDA_SEC_SIG);
@@ -74,6 +61,7 @@ public class StoreTests
         for (int frame = 0; frame < 10 && PurchaseService.Instance.GetUnfulfilledProducts().Count == 0; frame++)
             EngineLoop.Step();
         PurchaseService.Instance.FulfillUnfulfilled(Assert.Single(PurchaseService.Instance.GetUnfulfilledProducts()));
+        // Until the game fulfils, no other purchase may start.
         Assert.False(Buy(Pack).success);
         fulfill();
         (success, fulfill) = Buy(Pack);
