@@ -48,10 +48,10 @@ public static partial class Program
         });
     }
 
-    /// <summary>Registers through LORVILIO, printing each request to the sign-in service and its answer.</summary>
+    /// <summary>Registers through GigyaRegistration, printing each request to the sign-in service and its answer.</summary>
     public static void RunSignIn(string email, string firstName, string lastName, string playerId)
     {
-        var registration = new GameObject("Registration").AddComponent<LORVILIO>();
+        var registration = new GameObject("Registration").AddComponent<GigyaRegistration>();
         registration.setEmail(email);
         registration.setFirstName(firstName);
         registration.setLastName(lastName);

@@ -22,7 +22,7 @@ class GigyaResponse {
 	}
 }
 
-public class LORVILIO : MonoBehaviour {
+public class GigyaRegistration : MonoBehaviour {
 	const string GIGYA_APIKEY = "YOUR_GIGYA_API_KEY";
 	const string GIGYA_SECRET = "YOUR_GIGYA_SECRET";
 	const string GIGYA_USER_KEY = "YOUR_GIGYA_USER_KEY";
