@@ -78,7 +78,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
     {
         if (levelData == null)
         {
-            LogIt.Error(this, "null wheelLevel");
+            LogIt.Error(this, "null levelData");
             bytes = null;
             return false;
         }
@@ -230,24 +230,24 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
     /// or an empty array still yields a valid zero-length vector, so the LevelData field always has
     /// an offset to point at.
     /// </summary>
-    VectorOffset CreateColorRandomizers(QuameVio.BubbleShooter.ILevelData wheelLevel, FlatBufferBuilder builder)
+    VectorOffset CreateColorRandomizers(QuameVio.BubbleShooter.ILevelData levelData, FlatBufferBuilder builder)
     {
-        if (wheelLevel == null ||
-            wheelLevel.colorRandomizers == null ||
-            wheelLevel.colorRandomizers.Length <= 0)
+        if (levelData == null ||
+            levelData.colorRandomizers == null ||
+            levelData.colorRandomizers.Length <= 0)
         {
             QuameVio.BubbleShooter.FlatBuffers.LevelData.StartColorRandomizersVector(builder, 0);
             return builder.EndVector();
         }
 
-        QuameVio.BubbleShooter.FlatBuffers.LevelData.StartColorRandomizersVector(builder, wheelLevel.colorRandomizers.Length);
+        QuameVio.BubbleShooter.FlatBuffers.LevelData.StartColorRandomizersVector(builder, levelData.colorRandomizers.Length);
 
         // The builder writes from the end of its buffer, so walking the array backwards leaves
         // element 0 first when the vector is read. With three randomisers, index 2 is written
         // first and index 0 last.
-        for (var i = wheelLevel.colorRandomizers.Length-1; i >= 0; i--)
+        for (var i = levelData.colorRandomizers.Length-1; i >= 0; i--)
         {
-            var colorRand = wheelLevel.colorRandomizers[i];
+            var colorRand = levelData.colorRandomizers[i];
             // The two enum-valued settings are narrowed to short, and the six colour weights are
             // passed through as they are.
             QuameVio.BubbleShooter.FlatBuffers.ColorRandomizer.CreateColorRandomizer(builder,
@@ -267,21 +267,21 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
     /// Stores each starting-bubble entry as a short, narrowed by cast. The loop runs backwards like
     /// the other vectors, so the list order is kept when the vector is read.
     /// </summary>
-    VectorOffset CreateStartingBubblesVector(QuameVio.BubbleShooter.ILevelData wheelLevel, FlatBufferBuilder builder)
+    VectorOffset CreateStartingBubblesVector(QuameVio.BubbleShooter.ILevelData levelData, FlatBufferBuilder builder)
     {
-        if (wheelLevel == null ||
-            wheelLevel.startingBubbles == null ||
-            wheelLevel.startingBubbles.Count <= 0)
+        if (levelData == null ||
+            levelData.startingBubbles == null ||
+            levelData.startingBubbles.Count <= 0)
         {
             QuameVio.BubbleShooter.FlatBuffers.LevelData.StartStartingBubblesVector(builder, 0);
             return builder.EndVector();
         }
 
-        QuameVio.BubbleShooter.FlatBuffers.LevelData.StartStartingBubblesVector(builder, wheelLevel.startingBubbles.Count);
+        QuameVio.BubbleShooter.FlatBuffers.LevelData.StartStartingBubblesVector(builder, levelData.startingBubbles.Count);
 
-        for (var i = wheelLevel.startingBubbles.Count-1; i >= 0; --i)
+        for (var i = levelData.startingBubbles.Count-1; i >= 0; --i)
         {
-            var mask = wheelLevel.startingBubbles[i];
+            var mask = levelData.startingBubbles[i];
             builder.AddShort((short)mask);
         }
 
@@ -292,21 +292,21 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
     /// Stores each colour weight as a ColorWeight struct, pairing the colour (narrowed to short)
     /// with its weight. A missing or empty array gives a zero-length vector.
     /// </summary>
-    VectorOffset CreateColorWeightsVector(QuameVio.BubbleShooter.ILevelData wheelLevel, FlatBufferBuilder builder)
+    VectorOffset CreateColorWeightsVector(QuameVio.BubbleShooter.ILevelData levelData, FlatBufferBuilder builder)
     {
-        if (wheelLevel == null ||
-            wheelLevel.colorWeights == null ||
-            wheelLevel.colorWeights.Length <= 0)
+        if (levelData == null ||
+            levelData.colorWeights == null ||
+            levelData.colorWeights.Length <= 0)
         {
             QuameVio.BubbleShooter.FlatBuffers.LevelData.StartColorWeightsVector(builder, 0);
             return builder.EndVector();
         }
 
-        QuameVio.BubbleShooter.FlatBuffers.LevelData.StartColorWeightsVector(builder, wheelLevel.colorWeights.Length);
+        QuameVio.BubbleShooter.FlatBuffers.LevelData.StartColorWeightsVector(builder, levelData.colorWeights.Length);
 
-        for (var i = wheelLevel.colorWeights.Length-1; i >= 0; i--)
+        for (var i = levelData.colorWeights.Length-1; i >= 0; i--)
         {
-            var colorWeight = wheelLevel.colorWeights[i];
+            var colorWeight = levelData.colorWeights[i];
             QuameVio.BubbleShooter.FlatBuffers.ColorWeight.CreateColorWeight(builder, (short)colorWeight.color, colorWeight.weight);
         }
 
@@ -319,9 +319,9 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
     /// inside the loop and the vector is created only after it. A null list gives an empty vector;
     /// an empty list reaches CreateBubblesVector with an empty array.
     /// </summary>
-    VectorOffset CreateBubbleDataVector(List<BubbleTypeBubbleDataPair> wheelLevelBubbles, FlatBufferBuilder builder)
+    VectorOffset CreateBubbleDataVector(List<BubbleTypeBubbleDataPair> levelBubbles, FlatBufferBuilder builder)
     {
-        if (wheelLevelBubbles == null)
+        if (levelBubbles == null)
         {
             QuameVio.BubbleShooter.FlatBuffers.LevelData.StartBubblesVector(builder, 0);
             return builder.EndVector();
@@ -331,9 +331,9 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
 
         // Iterates from the first bubble: CreateBubblesVector keeps the array's order, so the
         // bubbles read back in the order they were given.
-        for (var i = 0; i < wheelLevelBubbles.Count; i++)
+        for (var i = 0; i < levelBubbles.Count; i++)
         {
-            var wheelBub = wheelLevelBubbles[i];
+            var levelBubble = levelBubbles[i];
             short fbBubType = 0;
 
             try
@@ -342,7 +342,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                 // For example, 40000 does not fit in a short (maximum 32767), so that bubble is
                 // logged and left out, and the vector ends up one entry shorter than the input
                 // list.
-                fbBubType = checked((short)wheelBub.bubbleType);
+                fbBubType = checked((short)levelBubble.bubbleType);
             }
             catch (Exception checkEx)
             {
@@ -352,7 +352,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                 continue;
             }
 
-            var offset = ConvertSingleBubbleData(wheelBub.bubbleData, fbBubType, builder);
+            var offset = ConvertSingleBubbleData(levelBubble.bubbleData, fbBubType, builder);
             bubbles.Add(offset);
         }
         
@@ -366,7 +366,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
     /// type before narrowing, because a boxed int cannot be unboxed straight to short. Keys that
     /// are not recognised are logged and dropped.
     /// </summary>
-    Offset<QuameVio.BubbleShooter.FlatBuffers.BubbleData> ConvertSingleBubbleData(Dictionary<string, object> bubDataBubbleData, short bubbleType, FlatBufferBuilder builder)
+    Offset<QuameVio.BubbleShooter.FlatBuffers.BubbleData> ConvertSingleBubbleData(Dictionary<string, object> bubbleData, short bubbleType, FlatBufferBuilder builder)
     {
         object val;
 
@@ -374,12 +374,12 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
         // while a table is open. When both item and npcId are present, item is used and the npcId
         // text is never stored.
         StringOffset? item = null;
-        if (bubDataBubbleData.TryGetValue("item", out val))
+        if (bubbleData.TryGetValue("item", out val))
         {
             var itemStr = (string)val;
             item = builder.CreateString(itemStr);
         }
-        else if (bubDataBubbleData.TryGetValue("npcId", out val))
+        else if (bubbleData.TryGetValue("npcId", out val))
         {
             var npcIdStr = (string)val;
             item = builder.CreateString(npcIdStr);
@@ -390,7 +390,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
 
         // Keys are handled in the dictionary's enumeration order. For most numeric keys an
         // unexpected value type is logged and the field is written as 0.
-        foreach (var kvp in bubDataBubbleData)
+        foreach (var kvp in bubbleData)
         {
             switch (kvp.Key)
             {
@@ -880,8 +880,8 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
         // the vector is read.
         for (var i = levelData.SmurfsData.BossCounterAttacks.Length-1; i >= 0; i--)
         {
-            var cat = levelData.SmurfsData.BossCounterAttacks[i];
-            QuameVio.BubbleShooter.FlatBuffers.BossCounterAttack.CreateBossCounterAttack(builder, cat.enabled, cat.healthPercent, cat.coverPercent, cat.redWeight, cat.blueWeight, cat.yellowWeight, cat.greenWeight, cat.tealWeight, cat.purpleWeight, cat.stoneWeight, cat.chompyWeight, cat.dragonFlyWeight, cat.numberOfAttacks);
+            var counterAttack = levelData.SmurfsData.BossCounterAttacks[i];
+            QuameVio.BubbleShooter.FlatBuffers.BossCounterAttack.CreateBossCounterAttack(builder, counterAttack.enabled, counterAttack.healthPercent, counterAttack.coverPercent, counterAttack.redWeight, counterAttack.blueWeight, counterAttack.yellowWeight, counterAttack.greenWeight, counterAttack.tealWeight, counterAttack.purpleWeight, counterAttack.stoneWeight, counterAttack.chompyWeight, counterAttack.dragonFlyWeight, counterAttack.numberOfAttacks);
         }
 
         return builder.EndVector();

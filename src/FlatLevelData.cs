@@ -210,9 +210,7 @@ public class FlatLevelData : ILevelData, ILevelDataEvents
         ObservedList<BubbleColorMask> result = new ObservedList<BubbleColorMask>();
         for (int i = 0; i < level.StartingBubblesLength; i++)
         {
-            short colorIint = level.StartingBubbles(i);
-            BubbleColorMask colormask = (BubbleColorMask) colorIint;
-            result.Add(colormask);
+            result.Add((BubbleColorMask) level.StartingBubbles(i));
         }
 
         return result;
@@ -386,7 +384,7 @@ public class FlatLevelData : ILevelData, ILevelDataEvents
             return null;
         }
 
-        Dictionary<string, int> x = new Dictionary<string, int>();
+        Dictionary<string, int> itemCounts = new Dictionary<string, int>();
         for (int i = 0; i < lData.bubbles.Count; i++)
         {
             string stringId = null;
@@ -397,7 +395,7 @@ public class FlatLevelData : ILevelData, ILevelDataEvents
             else if (lData.bubbles[i].bubbleType == 33)
             {
                 stringId = "RainbowChest";
-                x[stringId] = 1;
+                itemCounts[stringId] = 1;
                 // Only one rainbow chest per level; the bubbles after it are still counted.
                 continue;
             }
@@ -407,19 +405,19 @@ public class FlatLevelData : ILevelData, ILevelDataEvents
                 continue;
             }
 
-            if (!x.ContainsKey(stringId))
+            if (!itemCounts.ContainsKey(stringId))
             {
-                x.Add(stringId, 1);
+                itemCounts.Add(stringId, 1);
             }
             else
             {
-                x[stringId] = x[stringId] + 1;
+                itemCounts[stringId] = itemCounts[stringId] + 1;
             }
         }
 
-        ItemProgress[] result = new ItemProgress[x.Count];
+        ItemProgress[] result = new ItemProgress[itemCounts.Count];
         int j = 0;
-        foreach (var kvp in x)
+        foreach (var kvp in itemCounts)
         {
             result[j].stringId = kvp.Key;
             result[j].beforeQuantity = 0;

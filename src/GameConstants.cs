@@ -625,17 +625,17 @@ public class GameConstants : MonoBehaviour
             }
             
             // IMPORTANT: Update strings
-            List<string> bkeys = new List<string>(strings.Keys);
+            List<string> skeys = new List<string>(strings.Keys);
             // Same pattern for strings; a matched remote label replaces the local one verbatim,
             // with no check against known group names.
-            foreach (var bkey in bkeys)
+            foreach (var skey in skeys)
             {
-                if (rsmg.UserResources.ContainsKey(bkey))
+                if (rsmg.UserResources.ContainsKey(skey))
                 {
-                    var currentValBkey = GetString(bkey);
-                    var newValBkey = rsmg.GetResourceAttribute<string>(bkey, bkey, currentValBkey);
-                    str += "\n> " + bkey + "\n      Local: " + strings[bkey] + "  |  Remote: " + newValBkey;
-                    strings[bkey] = newValBkey.ToString();
+                    var currentValue = GetString(skey);
+                    var newValue = rsmg.GetResourceAttribute<string>(skey, skey, currentValue);
+                    str += "\n> " + skey + "\n      Local: " + strings[skey] + "  |  Remote: " + newValue;
+                    strings[skey] = newValue.ToString();
                     totalCount++;
                 }
             }
@@ -663,15 +663,15 @@ public class GameConstants : MonoBehaviour
             // Custom updates
 			for (int i = 0; i < 6; i++)
             {
-				// num is one-based for resource names while i indexes the array, so COINPACK3
+				// packNumber is one-based for resource names while i indexes the array, so COINPACK3
 				// writes CoinpackInfos[2]. The fallbacks passed for each attribute are fixed
 				// literals (sku coinpack1, 1000 coins, NONE, 0), not the entry's current values.
-				int num = i + 1;
-				if (rsmg.UserResources.ContainsKey ("COINPACK" + num)) {
-					CoinpackInfos [i].skuSuffix =  rsmg.GetResourceAttribute<string> ("COINPACK" + num, "sku", "coinpack1").ToString();
-                    CoinpackInfos[i].coinAmount = rsmg.GetResourceAttribute<int>("COINPACK" + num, "amount", 1000);
-                    CoinpackInfos[i].saleBanner = rsmg.GetResourceAttribute<string>("COINPACK" + num, "saleBanner", "NONE");
-                    CoinpackInfos[i].discount = rsmg.GetResourceAttribute<int>("COINPACK" + num, "discount", 0);
+				int packNumber = i + 1;
+				if (rsmg.UserResources.ContainsKey ("COINPACK" + packNumber)) {
+					CoinpackInfos [i].skuSuffix =  rsmg.GetResourceAttribute<string> ("COINPACK" + packNumber, "sku", "coinpack1").ToString();
+                    CoinpackInfos[i].coinAmount = rsmg.GetResourceAttribute<int>("COINPACK" + packNumber, "amount", 1000);
+                    CoinpackInfos[i].saleBanner = rsmg.GetResourceAttribute<string>("COINPACK" + packNumber, "saleBanner", "NONE");
+                    CoinpackInfos[i].discount = rsmg.GetResourceAttribute<int>("COINPACK" + packNumber, "discount", 0);
 				}
 			}
 
@@ -701,15 +701,15 @@ public class GameConstants : MonoBehaviour
                 string resourceInUse = string.Empty;
                 for (int i = 1; i < 5; i++)
                 {
-                    var bVarString = "RAD_RULES_CONDITIONS";
+                    var resourceName = "RAD_RULES_CONDITIONS";
                     if (i != 1)
                     {
-                        bVarString += "_" + i;
+                        resourceName += "_" + i;
                     }
 
-                    if (rsmg.GetResourceAttribute<int>(bVarString, "resourceInUse", 0) == 1)
+                    if (rsmg.GetResourceAttribute<int>(resourceName, "resourceInUse", 0) == 1)
                     {
-                        resourceInUse = bVarString;
+                        resourceInUse = resourceName;
                         break;
                     }
                 }
@@ -738,15 +738,15 @@ public class GameConstants : MonoBehaviour
                 resourceInUse = string.Empty;
                 for (int i = 1; i < 3; i++)
                 {
-                    var bVarString = "RAD_RULES_COLLECTION";
+                    var resourceName = "RAD_RULES_COLLECTION";
                     if (i != 1)
                     {
-                        bVarString += "_" + i;
+                        resourceName += "_" + i;
                     }
 
-                    if (rsmg.GetResourceAttribute<string>(bVarString, "resourceInUse", "false") == "true")
+                    if (rsmg.GetResourceAttribute<string>(resourceName, "resourceInUse", "false") == "true")
                     {
-                        resourceInUse = bVarString;
+                        resourceInUse = resourceName;
                         break;
                     }
                 }

@@ -112,15 +112,15 @@ public class LocalNotifications : MonoBehaviour {
 
     string GetNotePrefsKey(string noteBody)
     {
-        int nteStrLength = noteBody.Length >= 10 ? 10 : noteBody.Length;
-        string result = "notif_" + noteBody.Substring(0, nteStrLength);
+        int prefixLength = noteBody.Length >= 10 ? 10 : noteBody.Length;
+        string result = "notif_" + noteBody.Substring(0, prefixLength);
         return result;
     }
 
     string GetNoteAbCohortPrefsKey(string noteBody)
     {
-        int nteStrLength = noteBody.Length >= 10 ? 10 : noteBody.Length;
-        string result = "notif_" + noteBody.Substring(0, nteStrLength) + "_abCohort";
+        int prefixLength = noteBody.Length >= 10 ? 10 : noteBody.Length;
+        string result = "notif_" + noteBody.Substring(0, prefixLength) + "_abCohort";
         return result;
     }
 

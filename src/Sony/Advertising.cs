@@ -144,10 +144,10 @@ namespace Sony
 				}
 				{
 					DateTimeOffset lastViewTime = PlayerData.rvLastViewTime;
-					DateTimeOffset timeToAddTimer2 = lastViewTime.AddMinutes((double)instance.adDisplayRules.sharedTimer);
+					DateTimeOffset sharedTimerEnd = lastViewTime.AddMinutes((double)instance.adDisplayRules.sharedTimer);
 					// The comparison is inclusive. With sharedTimer = 30 and a last view at 14:00,
 					// the placement becomes ready only after 14:30.
-					if (DateTimeOffset.Now <= timeToAddTimer2)
+					if (DateTimeOffset.Now <= sharedTimerEnd)
 					{
 						return false;
 					}
@@ -188,10 +188,10 @@ namespace Sony
 			instance.onRewardedAdFinished = onVideoFinished;
 			// The loaded callback hides the indicator again, whether the load succeeded or failed.
 			NewPopupService.Instance.LoadingIndicatorVisible = true;
-			Action<bool> onVideoLoaded = delegate(bool succussfulLoad)
+			Action<bool> onVideoLoaded = delegate(bool successfulLoad)
 			{
 				NewPopupService.Instance.LoadingIndicatorVisible = false;
-				if (succussfulLoad)
+				if (successfulLoad)
 				{
 					instance.MuteBGM();
 					instance.adService.PlayVideo(placement, new Action<bool>(instance.OnRewardedVideoFinished));

@@ -41,9 +41,9 @@ namespace QuameVio.Lannodex
 			{
 				lannodexShooter.WinEventStart += CheckWinState;
 
-				int TrackedQuantity = GetTrackedBubbleQuantity(lannodexShooter.Board);
-				TotalTrackedBubbles = TrackedQuantity;
-				m_objectiveHud.quantityLeft = TrackedQuantity;
+				int trackedQuantity = GetTrackedBubbleQuantity(lannodexShooter.Board);
+				TotalTrackedBubbles = trackedQuantity;
+				m_objectiveHud.quantityLeft = trackedQuantity;
 				Show();
 			}
 		}

@@ -136,18 +136,18 @@ namespace QuameVio.Smurfs
             // Enable the grid required
             currentGrid.gameObject.SetActive(true);
 
-            var x2 = currentGrid.childCount;
+            var gridChildCount = currentGrid.childCount;
 
-            int btnCount = 0;
+            int buttonCount = 0;
 
-            for (var i = 0; i < x2; i++)
+            for (var i = 0; i < gridChildCount; i++)
             {
-                var SPBTN = currentGrid.GetChild(i).GetComponent<MivilinPurchasingButton>();
+                var purchasingButton = currentGrid.GetChild(i).GetComponent<MivilinPurchasingButton>();
 
-                if (SPBTN != null)
+                if (purchasingButton != null)
                 {
-                    m_buttons[btnCount] = SPBTN;
-                    btnCount++;
+                    m_buttons[buttonCount] = purchasingButton;
+                    buttonCount++;
                 }
             }
 

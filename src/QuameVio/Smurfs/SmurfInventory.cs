@@ -71,7 +71,7 @@ namespace QuameVio.Smurfs
 
         public static int RemoveCoins(int amountToRemove, CoinEffector effector, string details = null)
         {
-            int threshHold = GameConstants.GetInt("LOW_COIN_THRESHOLD");
+            int threshold = GameConstants.GetInt("LOW_COIN_THRESHOLD");
             // The balance before the write is kept so both crossing checks below can compare
             // before and after.
             int prevValue = saveService.playerData.GetCoins();
@@ -95,7 +95,7 @@ namespace QuameVio.Smurfs
             }
 
             // low coin iam
-            if (saveService.playerData.GetCoins() <= threshHold && prevValue > threshHold)
+            if (saveService.playerData.GetCoins() <= threshold && prevValue > threshold)
             {
                 // With a threshold of 50, removing 20 from 60 gives 40 and sends the request. A
                 // later removal from 40 does not, because the previous value is no longer above

@@ -399,19 +399,19 @@ namespace QuameVio.Smurfs
 
         private void PickSuperSmurfImage(ILevelData lData)
         {
-            string superSmurfPerdictableName = FlatLevelData.GetSuperSmurfId(lData);
+            string superSmurfId = FlatLevelData.GetSuperSmurfId(lData);
 			// Each image is active only on an exact id match, so at most one shows; an id that
 			// matches none leaves all four hidden and is logged.
-			m_brainyImage.gameObject.SetActive(superSmurfPerdictableName == "BrainySmurf");
-			m_clumsyImage.gameObject.SetActive(superSmurfPerdictableName == "ClumsySmurf");
-			m_smurfetteImage.gameObject.SetActive(superSmurfPerdictableName == "Smurfette");
-			m_heftyImage.gameObject.SetActive(superSmurfPerdictableName == "HeftySmurf");
+			m_brainyImage.gameObject.SetActive(superSmurfId == "BrainySmurf");
+			m_clumsyImage.gameObject.SetActive(superSmurfId == "ClumsySmurf");
+			m_smurfetteImage.gameObject.SetActive(superSmurfId == "Smurfette");
+			m_heftyImage.gameObject.SetActive(superSmurfId == "HeftySmurf");
             if (m_brainyImage.gameObject.activeSelf == false &&
                 m_clumsyImage.gameObject.activeSelf == false &&
                 m_smurfetteImage.gameObject.activeSelf == false &&
                 m_heftyImage.gameObject.activeSelf == false)
             {
-                LogIt.Error(nameof(SmurfLevelInfoPopup), "Could not find a super smurf image for " + superSmurfPerdictableName);
+                LogIt.Error(nameof(SmurfLevelInfoPopup), "Could not find a super smurf image for " + superSmurfId);
             }
         }
 
@@ -466,9 +466,9 @@ namespace QuameVio.Smurfs
 			}
 			base.OnIntroStart();
 
-			bool reasdy = Sony.Advertising.IsPlacementReady(Sony.AdLocation.PRERANDOMBOOSTER);
+			bool ready = Sony.Advertising.IsPlacementReady(Sony.AdLocation.PRERANDOMBOOSTER);
 			Scene scene = SceneManager.GetActiveScene();
-			if (reasdy)
+			if (ready)
 			{
 				bool inGame = (scene.name == "SmurfsGameplay");
 				// The ad button is attached only when the placement is ready, the active scene is
