@@ -444,7 +444,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                     }
                     else if (kvp.Value is QuameVio.BubbleShooter.BubbleColorMask)
                     {
-                        colorMask = (short)(int)(QuameVio.BubbleShooter.BubbleColorMask)kvp.Value;
+                        colorMask = (short)(QuameVio.BubbleShooter.BubbleColorMask)kvp.Value;
                     }
                     else if (kvp.Value is short)
                     {
@@ -474,7 +474,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                     }
                     else if (kvp.Value is QuameVio.BubbleShooter.BubbleColorMask)
                     {
-                        rightColorMask = (short)(int)(QuameVio.BubbleShooter.BubbleColorMask)kvp.Value;
+                        rightColorMask = (short)(QuameVio.BubbleShooter.BubbleColorMask)kvp.Value;
                     }
                     else
                     {
@@ -509,7 +509,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                     }
                     else if (kvp.Value is RandomType)
                     {
-                        randomType = (short)(int)(RandomType)kvp.Value;
+                        randomType = (short)(RandomType)kvp.Value;
                     }
                     else if (kvp.Value is short)
                     {
@@ -538,7 +538,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                     }
                     else if (kvp.Value is RandomType)
                     {
-                        rightRandomType = (short)(int)(RandomType)kvp.Value;
+                        rightRandomType = (short)(RandomType)kvp.Value;
                     }
                     else
                     {
@@ -576,7 +576,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                     }
                     else if (kvp.Value is QuameVio.BubbleShooter.RandomComplementMethod)
                     {
-                        randomComplementMethod = (short)(int)(QuameVio.BubbleShooter.RandomComplementMethod)kvp.Value;
+                        randomComplementMethod = (short)(QuameVio.BubbleShooter.RandomComplementMethod)kvp.Value;
                     }
                     else
                     {
@@ -601,7 +601,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                     }
                     else if (kvp.Value is QuameVio.BubbleShooter.RandomComplementMethod)
                     {
-                        rightRandomComplementMethod = (short)(int)(QuameVio.BubbleShooter.RandomComplementMethod)kvp.Value;
+                        rightRandomComplementMethod = (short)(QuameVio.BubbleShooter.RandomComplementMethod)kvp.Value;
                     }
                     else
                     {
@@ -801,7 +801,7 @@ public class FlatBuffersLoader : QuameVio.BubbleShooter.BaseLevelLoader
                     }
                     else if (kvp.Value is QuameVio.Smurfs.LillyPadOrientation)
                     {
-                        lillyOrientation = (short)(int)(QuameVio.Smurfs.LillyPadOrientation)kvp.Value;
+                        lillyOrientation = (short)(QuameVio.Smurfs.LillyPadOrientation)kvp.Value;
                     }
                     else if (kvp.Value is short)
                     {

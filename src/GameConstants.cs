@@ -619,7 +619,7 @@ public class GameConstants : MonoBehaviour
                     var currentValue = GetInt(key);
                     var newValue = rsmg.GetResourceAttribute<int>(key, key, currentValue);
                     str += "\n> " + key + "\n      Local: " + ints[key] + "  |  Remote: " + newValue;
-                    ints[key] = Convert.ToInt32(newValue);
+                    ints[key] = newValue;
                     totalCount++;
                 }
             }
@@ -650,7 +650,7 @@ public class GameConstants : MonoBehaviour
                     var currentValue = GetFloat(fkey);
                     var newValue = rsmg.GetResourceAttribute<float>(fkey, fkey, currentValue);
                     str += "\n> " + fkey + "\n      Local: " + floats[fkey] + "  |  Remote: " + newValue;
-                    floats[fkey] = Convert.ToSingle(newValue);
+                    floats[fkey] = newValue;
                     totalCount++;
                 }
             }
@@ -755,8 +755,8 @@ public class GameConstants : MonoBehaviour
                 {
                     // The fallbacks are a cadence of 60 and 0 max views; resetAtMidnight goes
                     // through Convert.ToBoolean, with the same true-or-false rule as above.
-                    r.collectionTimer = Convert.ToInt32(rsmg.GetResourceAttribute<int>(resourceInUse, "cadence", 60));
-                    r.collectionMaxViews = Convert.ToInt32(rsmg.GetResourceAttribute<int>(resourceInUse, "maxViews", 0));
+                    r.collectionTimer = rsmg.GetResourceAttribute<int>(resourceInUse, "cadence", 60);
+                    r.collectionMaxViews = rsmg.GetResourceAttribute<int>(resourceInUse, "maxViews", 0);
                     r.collectionResetsAtMidnight = Convert.ToBoolean(rsmg.GetResourceAttribute<string>(resourceInUse, "resetAtMidnight", "false"));
                 }
                 else
@@ -927,7 +927,7 @@ public class GameConstants : MonoBehaviour
             {
                 if (floats.ContainsKey(key) && resource.Attributes.ContainsKey(key))
                 {
-                    floats[key] = (float)resource.GetAttribute<int>(key, 0);
+                    floats[key] = resource.GetAttribute<int>(key, 0);
                 }
             }
         }

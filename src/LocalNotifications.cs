@@ -242,7 +242,7 @@ public class LocalNotifications : MonoBehaviour {
             return;
         }
 
-        HeartService heartsLogic = FindObjectOfType(typeof(HeartService)) as HeartService;
+        HeartService heartsLogic = FindObjectOfType<HeartService>();
 
         if (heartsLogic != null && heartsLogic.isUnlimitedHeartsActive)
         {

@@ -96,7 +96,7 @@ namespace Sony
 					// With collectionTimer = 60 and a first view at 10:00, the counter resets once
 					// the check runs after 11:00.
 					DateTimeOffset timeToAddTimer = PlayerData.rvLastViewTimeCollection;
-					if (timeToAddTimer.AddMinutes((double)instance.adDisplayRules.collectionTimer) < DateTimeOffset.Now)
+					if (timeToAddTimer.AddMinutes(instance.adDisplayRules.collectionTimer) < DateTimeOffset.Now)
 					{
 						PlayerData.rvCollectionViews = 0;
 					}
@@ -121,7 +121,7 @@ namespace Sony
 			{
 				// With minimumLevel = 5, rewarded ads stay unavailable until lastLevelCompleted
 				// reaches 5.
-				if ((long)instance.adDisplayRules.minimumLevel > PlayerData.lastLevelCompleted)
+				if (instance.adDisplayRules.minimumLevel > PlayerData.lastLevelCompleted)
 				{
 					return false;
 				}
@@ -144,7 +144,7 @@ namespace Sony
 				}
 				{
 					DateTimeOffset lastViewTime = PlayerData.rvLastViewTime;
-					DateTimeOffset sharedTimerEnd = lastViewTime.AddMinutes((double)instance.adDisplayRules.sharedTimer);
+					DateTimeOffset sharedTimerEnd = lastViewTime.AddMinutes(instance.adDisplayRules.sharedTimer);
 					// The comparison is inclusive. With sharedTimer = 30 and a last view at 14:00,
 					// the placement becomes ready only after 14:30.
 					if (DateTimeOffset.Now <= sharedTimerEnd)
@@ -194,7 +194,7 @@ namespace Sony
 				if (successfulLoad)
 				{
 					instance.MuteBGM();
-					instance.adService.PlayVideo(placement, new Action<bool>(instance.OnRewardedVideoFinished));
+					instance.adService.PlayVideo(placement, instance.OnRewardedVideoFinished);
 					instance.LogAnalyticsEvent(AdEventType.STARTED, null, null);
 					return;
 				}

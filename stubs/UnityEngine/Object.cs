@@ -125,11 +125,6 @@ namespace UnityEngine
             return FindObjectsOfType<T>().FirstOrDefault();
         }
 
-        public static Object FindObjectOfType(System.Type type)
-        {
-            return FindObjectsOfType<Object>().FirstOrDefault(type.IsInstanceOfType);
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var found = new List<T>();

@@ -102,8 +102,7 @@ namespace QuameVio.BubbleShooter
 			var newPoints = new List<Vector3>();
 			foreach( var p in points )
 			{
-				var point = (Vector3)p;
-				newPoints.Add( point );
+				newPoints.Add( p );
 			}
 			this.points = newPoints.ToArray();
 		}
