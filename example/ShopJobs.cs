@@ -221,11 +221,14 @@ public static partial class Program
             table.PutItemAsync("challenge-1_" + score.Key, JsonSerializer.Serialize(new { challengeId = "challenge-1", playerId = score.Key, playerScore = score.Value })).Wait();
         new GameObject("Cloud").AddComponent<SmurfsDynamoDB>();
         var popup = Build<ChallengeEndPopup>("ChallengeEndPopup", NewPopupService.Instance.transform);
-        popup.RankNotFoundEvent += () => Console.WriteLine("rank not found");
+        bool notFound = false;
+        popup.RankNotFoundEvent += () =>
+        {
+            Console.WriteLine("rank not found");
+            notFound = true;
+        };
         popup.InitPopup(playerId);
         NewPopupService.Instance.OpenAndGoToFrontOfQueue(popup);
-        bool notFound = false;
-        popup.RankNotFoundEvent += () => notFound = true;
         for (int frame = 0; frame < 10000 && !notFound && popup.transform.Find("m_loadingScreen").gameObject.activeSelf; frame++)
         {
             EngineLoop.Step();
